@@ -19,18 +19,13 @@ using Kies.Plugin.ContentsManagerLib;
 using Kies.Interface.Util;
 using Kies.UI.Controls;
 using Microsoft.Win32;
-using Kies.UI;
 using Kies.UI.Dialogs;
 using Kies.Interface.Multimedia;
 using Kies.Interface.Multimedia.Metadata;
-using Kies.Core.Properties;
 using Kies.MVVM;
 using Kies.Plugin.MusicManager.ViewModel;
 using Kies.Plugin.MusicManager.Views;
-using Kies.Interface.Framework.SPM.SPM_4_0;
 using GongSolutions.Wpf.DragDrop;
-using Kies.Plugin.MusicManager.Utility;
-using Quavilor.WitchPlaylistFramework;
 
 namespace Kies.Plugin.MusicManager
 {
@@ -226,7 +221,7 @@ namespace Kies.Plugin.MusicManager
         /// </summary>
         public Visibility MusicListViewVisibility
         {
-            get { return _MusicListViewVisibility; }
+            get { return MyContentsDB.ContentsDataTable.Rows.Count > 0 ? Visibility.Visible : Visibility.Collapsed; }
             set
             {
                 if (_MusicListViewVisibility != value)
@@ -546,9 +541,9 @@ namespace Kies.Plugin.MusicManager
                     ContentsAreaMinWidth = 220;
                     RichInfoViewWidth = _RichInfoViewWidthDefaultValue;
 
-                    // The ap callback, if one is set, receives the new panel width before the info
-                    // is requested.
-                    if (ap != null) ap(RichInfoViewWidth);
+                    // The host's width callback, if one is set, receives the new panel width before
+                    // the info is requested.
+                    if (_richInfoAreaWidth != null) _richInfoAreaWidth(RichInfoViewWidth);
                     RequestRichInfo();
                 }
                 else
@@ -557,6 +552,18 @@ namespace Kies.Plugin.MusicManager
                     RichInfoViewWidth = 0;
                 }
                 OnPropertyChanged("IsRichInfoViewOpened");
+            }
+        }
+
+        /// <summary>
+        /// Refreshes the rich info pane for the selection while the pane is open; in the artist
+        /// thumbnail view it describes the artist.
+        /// </summary>
+        public void RequestRichInfo()
+        {
+            if (IsRichInfoViewOpened)
+            {
+                RichInfoViewVM.RefreshData(SelectedItem as DataRowView, MusicListView == MusicListView.Thumbnail && MusicGroupType == MusicGroupType.Artist);
             }
         }
 
@@ -893,6 +900,7 @@ namespace Kies.Plugin.MusicManager
             EndBatTest(response);
             Sortupdate = true;
             _isAddComplete = true;
+            OnPropertyChanged("MusicListViewVisibility");
         }
 
         public override bool RedirectFile(string filePath, bool showPopup, out string redirected)

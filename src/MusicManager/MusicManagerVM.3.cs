@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using Kies.MVVM;
-using Kies.Interface.BackupService;
 using Kies.Interface.Framework;
 using Kies.Interface.Multimedia;
 using Kies.Interface.Multimedia.MediaPlay;
@@ -19,12 +18,7 @@ using Kies.Interface.Device;
 using Kies.Interface.MainUI;
 using Kies.Interface.Util;
 using Kies.Interface.StoreService;
-using Kies.Interface.Support;
-using Kies.Interface.Locale;
-using Kies.Interface.SecRemote;
 using Kies.UI.Controls;
-using Kies.UI.Image;
-using Kies.UI.Manager;
 
 using Kies.Plugin.ContentsManagerLib;
 
@@ -81,6 +75,17 @@ namespace Kies.Plugin.MusicManager
             }
 
             return;
+        }
+
+        /// <summary>
+        /// A new genre clears the song's mood value, so mood analysis runs on it again.
+        /// </summary>
+        public void ResetMoodFlagIfNeeded(DataRowView row, string newGenre)
+        {
+            if (row["Genre"] as string != newGenre)
+            {
+                SetDataRowValue(row, "Mood", 0);
+            }
         }
 
         public ICommand EqualizerContextMenuItemSelectedCommand
@@ -254,7 +259,7 @@ namespace Kies.Plugin.MusicManager
                     OnSearchTextChanged();
 
                     String filter = ItemsTable.DefaultView.RowFilter;
-                    IList<object> selectedMusics = new List<object>();
+                    List<object> selectedMusics = new List<object>();
                     bool bExistFilePath = false;
                     String filePath = GetFilePath(SelectedItem as DataRowView);
                     foreach (DataRowView musicGroupDrv in MusicGroupSelectedItems)
@@ -561,7 +566,7 @@ namespace Kies.Plugin.MusicManager
                                 Player.SetCurrentItem();
                                 PlayCommand_Execute();
 
-                                // IsPlaying 여부는 플레이어의 상태를 기반으로 IsPlayingContentChanged()에서 업데이트 한다.
+                                // IsPlaying is read from the player's state.
                             }
                         }
                     }
@@ -670,8 +675,8 @@ namespace Kies.Plugin.MusicManager
                                 cd.MinWidth = 0;
                                 RichInfoViewWidth = 0;
                             }
-                            if (OnRichInfoViewChanged != null)
-                                OnRichInfoViewChanged(RichInfoViewWidth);
+                            if (_richInfoAreaWidth != null)
+                                _richInfoAreaWidth(RichInfoViewWidth);
 
                             _RichInfoViewWidthDefaultValue = RichInfoViewWidth;
 

@@ -20,8 +20,6 @@ using Kies.Plugin.ContentsManagerLib;
 using Kies.Plugin.MusicManager.Popup;
 using Kies.UI.Controls;
 using Kies.UI.Dialogs;
-using gsCommon;
-using WitchPlaylist;
 
 #pragma warning disable CS1591
 namespace Kies.Plugin.MusicManager
@@ -350,6 +348,7 @@ namespace Kies.Plugin.MusicManager
             {
                 SetProfitMusicGroupTable();
             }
+            OnPropertyChanged("MusicListViewVisibility");
 
             if (Player.OwnerPlugin == base.Plugin)
             {
@@ -392,6 +391,26 @@ namespace Kies.Plugin.MusicManager
                     base.ItemsTable = MyContentsDB.GetDuplicateItemsTable();
                 }
             }));
+        }
+
+        /// <summary>
+        /// Called once from Init, after base.Init has filled the playlists: subscribes the player
+        /// and play-list handlers, and the lyrics requests' Completed events before any request.
+        /// </summary>
+        private new void InitializePlayList()
+        {
+            Player.Played += Player_Played;
+            Player.Paused += Player_Paused;
+            Player.Ended += Player_Ended;
+            Player.Failed += Player_Failed;
+            Player.RepeatTypeChanged += Player_RepeatTypeChanged;
+            Player.PlayList.NextItemPlayed += PlayList_NextItemPlayed;
+            Player.PlayList.PrevItemPlayed += PlayList_PrevItemPlayed;
+            Player.PlayList.SpecificItemPlayed += Player_SpecificItemPlayed;
+
+            _lyricsCommunicator = new LyricsCommunicator(Plugin.PluginHost);
+            _lyricsCommunicator.RequestAddLyricsCompleted += (parameter, isSuccess) => _AddLyricsResetEvent.Set();
+            _lyricsCommunicator.RequestRemoveLyricsCompleted += (parameter, isSuccess) => _RemoveLyricsResetEvent.Set();
         }
 
         private void Player_Ended(IMediaPlayControl obj)
@@ -485,6 +504,7 @@ namespace Kies.Plugin.MusicManager
    
                     _isAlbumPlayMode = true;
                     PlayAlbumPlaylist(MusicGroupSelectedItem as DataRowView);
+                    filePath = Player.Source;
                 }
             
                 if ((Player.MediaType & MediaType.Music) == MediaType.Music)
@@ -556,6 +576,8 @@ namespace Kies.Plugin.MusicManager
 
         private void Player_Failed(IMediaPlayControl obj, Exception e)
         {
+            ResetPlayState();
+            Player.DisplayMessageMain = string.Empty;
         }
 
         private void Player_Paused(IMediaPlayControl obj)
@@ -746,6 +768,82 @@ namespace Kies.Plugin.MusicManager
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// True while the player plays this plugin's music.
+        /// </summary>
+        public bool IsPlaying
+        {
+            get { return Player.IsPlaying && Player.OwnerPlugin == base.Plugin; }
+        }
+
+        public ICommand PauseCommand
+        {
+            get
+            {
+                if (_PauseCommand == null)
+                {
+                    _PauseCommand = new RelayCommand((execute) => { PauseCommand_Execute(); }, (canexecute) => { return true; });
+                }
+                return _PauseCommand;
+            }
+        }
+
+        public void PauseCommand_Execute()
+        {
+            Player.Pause();
+        }
+
+        public void PlayCommand_Execute()
+        {
+            Player.Play();
+        }
+
+        /// <summary>
+        /// Plays the group's songs from a snapshot, so later filtering of the list does not change
+        /// what is playing.
+        /// </summary>
+        public void PlayAlbumPlaylist(DataRowView group)
+        {
+            if (group == null)
+                return;
+
+            DataView dv = ItemsTable.AsDataView();
+            dv.RowFilter = Enum.GetName(typeof(MusicGroupType), MusicGroupType) + "='" + base.Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(group.Row.Field<string>("GroupName")) + "'";
+            _playListProvider = new MusicPlaylistProvider(dv, true);
+            Play(PlayListProvider.GetDataView(0));
+        }
+
+        /// <summary>
+        /// Rebuilds the list's provider over ItemsTable.DefaultView after a sort or filter. The
+        /// player takes it when it used the old one or is idle; album play keeps its snapshot.
+        /// </summary>
+        public void RefreshPlayList()
+        {
+            if (_isAlbumPlayMode || ItemsTable == null)
+                return;
+
+            bool isPlayerList = Player.PlayListProvider == _playListProvider;
+            _playListProvider = new MusicPlaylistProvider(ItemsTable.DefaultView);
+            if (isPlayerList || !Player.IsPlaying)
+            {
+                Player.PlayListProvider = PlayListProvider;
+                PlayListProvider.CurrentIndex = PlayListProvider.GetIndexOf(PlayListProvider.GetDataView(Player.Source));
+            }
+        }
+
+        public void BATMusicPlay(string file, ActionResponse response)
+        {
+            _isAlbumPlayMode = false;
+            response.Parameter.ErrorCode = Play(PlayListProvider.GetDataView(file)) ? BATErrorCode.BAT_TEST_SUCCEEDED : BATErrorCode.BAT_TEST_FAILED;
+            EndBatTest(response);
+        }
+
+        public void BATMusicStop()
+        {
+            Player.Stop();
+            ResetPlayState();
         }
 
         public void SetPlayState(string filePath, PlayStates playState)

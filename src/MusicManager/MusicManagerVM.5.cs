@@ -207,6 +207,101 @@ namespace Kies.Plugin.MusicManager
             return result;
         }
 
+        public ICommand EditRegistrationInfoCommand
+        {
+            get
+            {
+                if (_EditRegistrationInfoCommand == null)
+                {
+                    _EditRegistrationInfoCommand = new Kies.MVVM.RelayCommand(EditRegistrationInfoCommand_Execute, EditRegistrationInfoCommand_CanExecute);
+                }
+                return _EditRegistrationInfoCommand;
+            }
+        }
+
+        public bool EditRegistrationInfoCommand_CanExecute(object sender)
+        {
+            return SelectedItems != null && IsEditableRegistrationInfo(SelectedItems);
+        }
+
+        /// <summary>
+        /// Shows the selection's shared values in the dialog and, on OK, writes the checked ones to
+        /// every updatable file on a worker thread.
+        /// </summary>
+        public void EditRegistrationInfoCommand_Execute(object sender)
+        {
+            IList datas = new List<object>(SelectedItems.Cast<object>());
+            MultiSelectedRegistrationInfoVM vm = new MultiSelectedRegistrationInfoVM();
+            vm.Album = GetSameItem(datas, "Album");
+            vm.Artist = GetSameItem(datas, "Artist");
+            vm.AlbumArtist = GetSameItem(datas, "AlbumArtist");
+            vm.Genre = GetSameItem(datas, "Genre");
+            vm.Composer = GetSameItem(datas, "Composer");
+            vm.DateReleased = GetSameItem(datas, "DateReleased");
+            vm.AlbumArt = GetSameAlbumArt(datas);
+
+            MultiSelectedRegistrationInfo view = new MultiSelectedRegistrationInfo();
+            view.DataContext = vm;
+            if (!Kies.UI.Dialogs.KiesPopupFrame.Show(Application.Current.MainWindow, view, Res.MNU_Edit))
+                return;
+
+            InitTaskProvider(Res.MNU_Edit);
+            _isMusicInfoUpdateCancel = false;
+            _totalCount = datas.Count;
+            _currentIndex = 0;
+            IsThreadAlive = true;
+            _musicRegistrationInfoUpdateThread = new System.Threading.Thread(() => MusicRegistrationInfoUpdateThread(datas, vm));
+            _musicRegistrationInfoUpdateThread.IsBackground = true;
+            _musicRegistrationInfoUpdateThread.Start();
+        }
+
+        private void MusicRegistrationInfoUpdateThread(IList datas, MultiSelectedRegistrationInfoVM vm)
+        {
+            try
+            {
+                foreach (DataRowView data in datas)
+                {
+                    if (_isMusicInfoUpdateCancel)
+                        return;
+                    _taskProvider.Current = ++_currentIndex * 100 / _totalCount;
+                    string filePath = GetFilePath(data);
+                    if (IsUpdatableMetadata(data) && UpdateMetadata(filePath, vm))
+                    {
+                        Plugin.Dispatcher.Invoke(new Action(() => UpdateRegistrationInfoRow(filePath, vm)));
+                    }
+                }
+                _taskProvider.Complete();
+            }
+            finally
+            {
+                IsThreadAlive = false;
+                IsNeedListViewRefresh = true;
+            }
+        }
+
+        /// <summary>
+        /// Writes the checked values to the file's database row, as UpdateMetadata wrote them to its
+        /// tags.
+        /// </summary>
+        private void UpdateRegistrationInfoRow(string filePath, MultiSelectedRegistrationInfoVM vm)
+        {
+            int year = 0;
+            if (vm.IsAlbum)
+                MyContentsDB.SetDataRowValue(filePath, "Album", vm.Album);
+            if (vm.IsArtist)
+                MyContentsDB.SetDataRowValue(filePath, "Artist", vm.Artist);
+            if (vm.IsAlbumArtist)
+                MyContentsDB.SetDataRowValue(filePath, "AlbumArtist", vm.AlbumArtist);
+            if (vm.IsGenre)
+                MyContentsDB.SetDataRowValue(filePath, "Genre", vm.Genre);
+            if (vm.IsComposer)
+                MyContentsDB.SetDataRowValue(filePath, "Composer", vm.Composer);
+            if (vm.IsDateReleased && int.TryParse(vm.DateReleased, out year))
+                MyContentsDB.SetDataRowValue(filePath, "DateReleased", year);
+            if (vm.IsAlbumArt)
+                MyContentsDB.SetDataRowValue(filePath, "AlbumArt", vm.AlbumArt);
+        }
+
         /// <summary>
         /// Creates a new provider for each run. Its Completed and Aborted handlers both deregister
         /// it and hide the loading animation.
@@ -591,6 +686,7 @@ namespace Kies.Plugin.MusicManager
             }
 
             base.OnPlaylistSelected(playlist, isSelected);
+            OnPropertyChanged("IsThumbnailModeAvailable");
             if (MusicListView == MusicListView.Detail)
             {
                 // Detail is transient; returning to a list restores the saved view type.
@@ -723,8 +819,7 @@ namespace Kies.Plugin.MusicManager
                     tempPriority = DispatcherPriority.ContextIdle;
                 }
 
-                // Index 0 is not reselected here; only a positive index selects a group.
-                if (musicGroupIndex > 0)
+                if (musicGroupIndex >= 0)
                 {
                     Plugin.Dispatcher.Invoke(tempPriority,
                         new Action(() =>

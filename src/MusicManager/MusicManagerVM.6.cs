@@ -9,8 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using GongSolutions.Wpf.DragDrop;
-using Kies.Interface.Communication;
-using Kies.Interface.Usb;
 using Kies.Plugin.ContentsManagerLib;
 using Kies.Interface;
 using Kies.Interface.MainUI;
@@ -18,18 +16,12 @@ using Kies.Interface.Multimedia;
 using Kies.Interface.Multimedia.MediaPlay;
 using Kies.MVVM;
 using System.Web;
-using Kies.Devices;
 using Kies.Plugin.MusicManager.Properties;
 using Kies.UI.Controls;
 using Kies.Locale.Resources;
 using Kies.Interface.Util;
-using Kies.Convert;
-using Kies.Interface.Compression;
-using Kies.Interface.MusicPlayer;
-using Kies.Interface.MediaStitching;
 using Kies.Plugin.ContentsManager.Define;
 using Kies.Plugin.Popup;
-using SMP_GOS_Lib;
 
 namespace Kies.Plugin.MusicManager
 {
@@ -381,9 +373,7 @@ namespace Kies.Plugin.MusicManager
                 string strImagePath = string.Empty;
                 if (buffer == null)
                 {
-                    // The placeholder path is set only for Local; for other types the Uri is built
-                    // from an empty string.
-                    if (Type == ManagerType.Local)
+                    if (Type == ManagerType.Music)
                     {
                         strImagePath = @"pack://application:,,,/Kies.Theme;component/Images/Basic/drag_image_music.png";
                     }
@@ -413,12 +403,12 @@ namespace Kies.Plugin.MusicManager
         }
 
         /// <summary>
-        /// Forwards subscriptions to the ap event.
+        /// Keeps the subscribers in _richInfoAreaWidth.
         /// </summary>
         public event RichInfoAreaWidth RichInfoAreaWidthChanged
         {
-            add { ap += value; }
-            remove { ap -= value; }
+            add { _richInfoAreaWidth += value; }
+            remove { _richInfoAreaWidth -= value; }
         }
 
         #region ~PreViewShortKeyCommand

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using Kies.Framework;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Kies.Interface.Database;
@@ -12,7 +11,6 @@ using Kies.Interface.Multimedia;
 using Kies.Interface.Multimedia.DRM;
 using Kies.Interface.Multimedia.MediaPlay;
 using Kies.Interface.Multimedia.Metadata;
-using Kies.Interface.Network.CSC;
 using Kies.Interface.Util;
 using Kies.Locale.Resources;
 using Kies.MVVM;
@@ -23,13 +21,9 @@ using Kies.Plugin.MusicManager.Views;
 using Kies.Plugin.Popup;
 using Kies.UI.Dialogs;
 using System.Windows;
-using Kies.Interface.Network.Cab;
 using Kies.Plugin.MusicManager.Properties;
-using Kies.Interface.SWLIB;
 using System.Threading;
 using Kies.Interface.MainUI;
-using Kies.Interface.Network.Odin;
-using Kies.Interface.Framework.Kies2Odin;
 
 namespace Kies.Plugin.MusicManager
 {
@@ -143,6 +137,7 @@ namespace Kies.Plugin.MusicManager
         private bool _isMusicInfoUpdateCancel;
         private RichInfoAreaWidth _richInfoAreaWidth;
         private RelayCommand _PreViewShortKeyCommand;
+        private RelayCommand _EditRegistrationInfoCommand;
         #endregion
 
 
@@ -274,10 +269,8 @@ namespace Kies.Plugin.MusicManager
                 // music DB, musicInfo is null and the next line throws.
                 DataRow musicInfo = db.GetDataRow(Player.Source);
                 string previousGroup = musicInfo.Field<string>(column);
-                // The loop runs over Rows.Count but indexes DefaultView. This only matches as long
-                // as the view has no row filter that hides rows. If no group matches, the
-                // selection is left as it was.
-                for (int i = 0; i < MusicGroupTable.Rows.Count; i++)
+                // If no group matches, the selection is left as it was.
+                for (int i = 0; i < MusicGroupTable.DefaultView.Count; i++)
                 {
                     if (previousGroup == MusicGroupTable.DefaultView[i]["GroupName"].ToString())
                     {
@@ -310,6 +303,11 @@ namespace Kies.Plugin.MusicManager
             }
         }
 
+        public void ScrollIntoView()
+        {
+            (Plugin.MainView as MusicManagerView).ui_lsvList.ScrollIntoView(SelectedItem);
+        }
+
         public override bool IsNeedListViewRefresh
         {
             get
@@ -319,8 +317,7 @@ namespace Kies.Plugin.MusicManager
             set
             {
                 // While a lyrics or music-info worker thread is alive, refresh requests are
-                // dropped instead of queued. Nothing here replays them, so a refresh asked for
-                // during that time is lost.
+                // dropped instead of queued; the worker asks for one refresh when it ends.
                 if (!IsThreadAlive)
                 {
                     base.IsNeedListViewRefresh = value;
@@ -415,7 +412,7 @@ namespace Kies.Plugin.MusicManager
                             // the rich info describes an artist group rather than a single track.
                             RichInfoViewVM.RefreshData(
                                         (DataRowView)this.SelectedItem,
-                                        (this.MusicListView == MusicListView.Thumbnail && MusicGroupType == MusicGroupType.Artists));
+                                        (this.MusicListView == MusicListView.Thumbnail && MusicGroupType == MusicGroupType.Artist));
                         }
                     }
                     else
@@ -617,6 +614,12 @@ namespace Kies.Plugin.MusicManager
                 // are not taken out of it here.
                 AddLyrics();
             }
+        }
+
+        public void AddLyrics()
+        {
+            _AddLyricsTaskProvider = new TaskProvider();
+            _AddLyricThread = StartLyricsThread(_AddLyricsTaskProvider, _AddLyricsResetEvent, _lyricsCommunicator.RequestAddLyricsAsync, false);
         }
 
         public System.Windows.Input.ICommand SearchLyricsCommand
@@ -849,6 +852,56 @@ namespace Kies.Plugin.MusicManager
             }
         }
 
+        public void RemoveLyrics()
+        {
+            _RemoveLyricTaskProvider = new TaskProvider();
+            _RemoveLyricsThread = StartLyricsThread(_RemoveLyricTaskProvider, _RemoveLyricsResetEvent, _lyricsCommunicator.RequestRemoveLyricsAsync, true);
+        }
+
+        /// <summary>
+        /// Sends one request per selected song whose HasLyrics equals hasLyrics, one at a time on a
+        /// worker thread; each waits for its Completed event to set resetEvent. The list is
+        /// refreshed once at the end.
+        /// </summary>
+        private Thread StartLyricsThread(ITaskProvider task, AutoResetEvent resetEvent, Action<LyricsParameter> request, bool hasLyrics)
+        {
+            List<LyricsParameter> requests = new List<LyricsParameter>();
+            foreach (DataRowView row in SelectedItems)
+            {
+                if (Plugin.PluginHost.LyricsHelper.Lyrics.HasLyrics(GetFilePath(row)) == hasLyrics)
+                {
+                    requests.Add(new LyricsParameter { FilePath = GetFilePath(row), Title = row["Title"].ToString(), Artist = row["Artist"].ToString(), PlayLength = (int)row.Row.Field<TimeSpan>("Duration").TotalSeconds, Bitrate = row.Row.Field<int>("Bitrate") });
+                }
+            }
+
+            bool isAborted = false;
+            task.IsShowAbortButton = true;
+            task.Title = Res.MNU_Lyrics;
+            task.Aborted += (t) => { isAborted = true; };
+            Plugin.PluginHost.ProgressManager.RegisterTask(task);
+            _totalCount = requests.Count;
+            _currentIndex = 0;
+            IsThreadAlive = true;
+
+            Thread thread = new Thread(() =>
+            {
+                foreach (LyricsParameter parameter in requests)
+                {
+                    if (isAborted)
+                        break;
+                    request(parameter);
+                    resetEvent.WaitOne(30000);
+                    task.Current = ++_currentIndex * 100 / _totalCount;
+                }
+                Plugin.PluginHost.ProgressManager.DeRegisterTask(task);
+                IsThreadAlive = false;
+                IsNeedListViewRefresh = true;
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            return thread;
+        }
+
         public override void ShowThumbnailViewCommand_Execute(object sender)
         {
             MusicListView = MusicListView.Thumbnail;
@@ -882,7 +935,7 @@ namespace Kies.Plugin.MusicManager
 
         /// <summary>
         /// Maps the parameter string to a group type. Any unknown non-null string falls back to
-        /// Albums, and a null or non-string parameter leaves the type unchanged.
+        /// Album, and a null or non-string parameter leaves the type unchanged.
         /// </summary>
         public void KindofViewCommand_Execute(object sender)
         {
@@ -891,11 +944,11 @@ namespace Kies.Plugin.MusicManager
             {
                 if (type.Equals("Album"))
                 {
-                    this.MusicGroupType = MusicGroupType.Albums;
+                    this.MusicGroupType = MusicGroupType.Album;
                 }
                 else if (type.Equals("Artist"))
                 {
-                    this.MusicGroupType = MusicGroupType.Artists;
+                    this.MusicGroupType = MusicGroupType.Artist;
                 }
                 else if (type.Equals("Genre"))
                 {
@@ -903,7 +956,7 @@ namespace Kies.Plugin.MusicManager
                 }
                 else
                 {
-                    this.MusicGroupType = MusicGroupType.Albums;
+                    this.MusicGroupType = MusicGroupType.Album;
                 }
             }
         }

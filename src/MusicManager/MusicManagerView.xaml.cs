@@ -439,8 +439,14 @@ namespace Kies.Plugin.MusicManager
             this.ui_rdbThumbnail.Checked += new RoutedEventHandler(ui_rdbThumbnail_Checked);
         }
 
+        private MusicManagerVM VM
+        {
+            get { return DataContext as MusicManagerVM; }
+        }
+
         private void ui_rdbThumbnail_Checked(object sender, RoutedEventArgs e)
         {
+            VM.ThumnailViewCheckedCommand.Execute(null);
         }
 
         private void ui_rdbThumbnail_Unchecked(object sender, RoutedEventArgs e)
@@ -453,6 +459,62 @@ namespace Kies.Plugin.MusicManager
 
         private void ui_rdbList_Checked(object sender, RoutedEventArgs e)
         {
+            VM.ListViewCheckedCommand.Execute(null);
+        }
+
+        private void ui_lsvList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            VM.ItemSelectionChangedCommand.Execute(e);
+        }
+
+        private void ui_lsvList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            VM.DoubleClickCommand.Execute(e);
+        }
+
+        private void ui_lsvList_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            VM.PreviewMouseDownCommand.Execute(e);
+        }
+
+        private void ui_lsvList_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            VM.ContextMenuOpeningCommand.Execute(e);
+        }
+
+        private void OnListPreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            VM.PreViewShortKeyCommand.Execute(e);
+        }
+
+        private void ui_lsvThumbnail_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            VM.ThumbnailViewItemSelectionChangedCommand.Execute(e);
+        }
+
+        private void ui_lsvThumbnail_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            VM.ThumbnailViewDoubleClickCommand.Execute(e);
+        }
+
+        private void OnGroupPlayPausePreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            VM.MusicGroupPlayPauseCommand.Execute(e);
+        }
+
+        private void OnRatingStarMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            VM.RatingValueChangeCommand.Execute(int.Parse((string)((FrameworkElement)sender).Tag));
+        }
+
+        private void OnEditableTextChanged(object sender, EditableTextChangedEventArgs e)
+        {
+            VM.ListViewColumnEditableTextChangedCommand.Execute(e);
+        }
+
+        private void OnGridSplitterDragStarted(object sender, DragStartedEventArgs e)
+        {
+            VM.RichInfoViewDragStartedCommand.Execute(e);
         }
 
         private void MusicManagerView_Loaded(object sender, RoutedEventArgs e)
@@ -463,6 +525,9 @@ namespace Kies.Plugin.MusicManager
             {
                 Loaded -= new RoutedEventHandler(MusicManagerView_Loaded);
             }
+
+            // The saved view and grouping reach the view model before they are read below.
+            VM.MusicManagerViewLoadedCommand.Execute(null);
 
             //initialize MusicListView
             MusicListView lv = (MusicListView)Properties.Settings.Default.MusicListViewType;
@@ -870,17 +935,11 @@ namespace Kies.Plugin.MusicManager
                 view.Columns.Remove(gvc);
             }
 
-            // Rebuilding walks keys 0..Count-1 only; a key at or beyond Count, left by a gap from
-            // a header-less column or a missing saved name, is skipped and that column is not
-            // shown.
-            int count = columnDictionary.Count;
+            // Rebuilding walks the keys in order, so a gap in the keys drops no column.
             view.Columns.Clear();
-            for (int i = 0; i < count; i++)
+            foreach (var pair in columnDictionary.OrderBy(p => p.Key))
             {
-                if (columnDictionary.ContainsKey(i))
-                {
-                    view.Columns.Add(columnDictionary[i] as SortableGridViewColumn);
-                }
+                view.Columns.Add(pair.Value as SortableGridViewColumn);
             }
 
 
@@ -1385,20 +1444,16 @@ namespace Kies.Plugin.MusicManager
                 {
                     // Assumes HeaderInfo equals the localized header text; a column whose
                     // HeaderInfo is not in headerList gets index -1, so its key becomes
-                    // emptyHeaderCount - 1 and may collide with or drop another column.
+                    // emptyHeaderCount - 1 and may collide with another column.
                     int ns = headerList.IndexOf(gvc.HeaderInfo);
                     columnDictionary.Add(ns + emptyHeaderCount, gvc);
                 }
             }
 
-            int count = columnDictionary.Count;
             view.Columns.Clear();
-            for (int i = 0; i < count; i++)
+            foreach (var pair in columnDictionary.OrderBy(p => p.Key))
             {
-                if (columnDictionary.ContainsKey(i))
-                {
-                    view.Columns.Add(columnDictionary[i] as SortableGridViewColumn);
-                }
+                view.Columns.Add(pair.Value as SortableGridViewColumn);
             }
 
             // Width settings were cleared above, so this always records the current widths again.
@@ -1566,6 +1621,11 @@ namespace Kies.Plugin.MusicManager
             this.ui_gdContentsArea.ColumnDefinitions[1].BeginAnimation(ColumnDefinition.WidthProperty, null);
 
             this.pnlRichInfo.IsAnimationCompleted = true;
+
+            // IsAnimationCompleted ran the view model's command; the pane's width goes back under
+            // RichInfoViewWidth.
+            VM.RichInfoViewWidth = pnlRichInfo.Width.Value;
+            pnlRichInfo.SetBinding(ColumnDefinition.WidthProperty, new Binding("RichInfoViewWidth"));
         }
 
         private void ui_scale_slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -1643,6 +1703,16 @@ namespace Kies.Plugin.MusicManager
             {
                 previousToggleBtn = clickedToggleBtn;
             }
+
+            // The view model fills the button's menu with the genres or equalizer presets.
+            if ("Genre".Equals(clickedToggleBtn.Tag))
+            {
+                VM.GenreToggleButtonClickedCommand.Execute(e);
+            }
+            else
+            {
+                VM.EqualizerToggleButtonClickedCommand.Execute(e);
+            }
         }
 
         private ToggleButton previousToggleBtn;
@@ -1668,6 +1738,7 @@ namespace Kies.Plugin.MusicManager
         private void OnGridSplitterDragCompleted(object sender, DragCompletedEventArgs e)
         {
             savedLength = new GridLength(pnlRichInfo.ActualWidth);
+            VM.RichInfoViewDragCompletedCommand.Execute(e);
         }
 
         private void ui_lsvList_SortChangedEvent(object sender, SortMember e)

@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 
 using Kies.Interface.Multimedia.MediaPlay;
 using Kies.MVVM;
-using Kies.Interface.Usb;
 using System.IO;
 using Kies.Interface.Util;
 

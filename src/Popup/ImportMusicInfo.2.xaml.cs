@@ -25,17 +25,6 @@ using Kies.Plugin.MusicManager;
 
 namespace Kies.Plugin.Popup
 {
-    /// <summary>
-    /// ImportMusicInfo.xaml에 대한 상호 작용 논리
-    /// </summary>
-    public partial class ImportMusicInfo : KiesWindow
-    {
-        public ImportMusicInfo()
-        {
-            InitializeComponent();
-        }
-    }
-
     #region Entire DataSet
 
     public class ImportMusicInfoVM : ViewModelBase
@@ -421,11 +410,9 @@ namespace Kies.Plugin.Popup
             musicFile.MusicData["TrackID"] = musicFile.SelectedTrack.TrackID;
             if (!String.IsNullOrEmpty(musicFile.SelectedTrack.DateOfIssue))
             {
-                // If the date fails to parse, release stays at DateTime.MinValue and year 1 is
-                // written.
                 DateTime release;
-                DateTime.TryParse(musicFile.SelectedTrack.DateOfIssue,out release);
-                musicFile.MusicData["DateReleased"]=release.Year;
+                if (DateTime.TryParse(musicFile.SelectedTrack.DateOfIssue,out release))
+                    musicFile.MusicData["DateReleased"]=release.Year;
             }
             // Row values set above are only committed by UpdateTable. Its result becomes the
             // success flag.
@@ -457,8 +444,8 @@ namespace Kies.Plugin.Popup
                 if (!String.IsNullOrEmpty(musicFile.SelectedTrack.DateOfIssue))
                 {
                     DateTime release;
-                    DateTime.TryParse(musicFile.SelectedTrack.DateOfIssue, out release);
-                    _audioMetaData.Year = release.Year;
+                    if (DateTime.TryParse(musicFile.SelectedTrack.DateOfIssue, out release))
+                        _audioMetaData.Year = release.Year;
                 }
                 return _plugin.PluginHost.MetadataManager.SetMetadata(musicFile.FilePath, _audioMetaData);
             }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Kies.Interface;
-using Kies.Locale;
 
 namespace Kies.Plugin.Popup
 {

@@ -1,0 +1,9 @@
+namespace Kies.Plugin.MusicManager
+{
+    public enum MusicListView
+    {
+        List,
+        Thumbnail,
+        Detail
+    }
+}

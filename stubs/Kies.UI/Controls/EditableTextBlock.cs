@@ -1,0 +1,106 @@
+// Stand-in for the host UI library's in-place text editor (Kies.UI.Controls.EditableTextBlock) and its text box.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace Kies.UI.Controls
+{
+    public class LenTextBox : TextBox
+    {
+    }
+
+    public delegate void EditableTextChangedEventHandler(object sender, EditableTextChangedEventArgs e);
+
+    public class EditableTextChangedEventArgs : RoutedEventArgs
+    {
+        public EditableTextChangedEventArgs(RoutedEvent routedEvent, string oldValue, string newValue)
+            : base(routedEvent)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public string OldValue { get; private set; }
+
+        public string NewValue { get; private set; }
+    }
+
+    /// <summary>
+    /// Shows Text; a double-click edits it in a LenTextBox. Enter or leaving the box sets Text and
+    /// raises EditableTextChanged with the old and new text; Escape drops the edit.
+    /// </summary>
+    public class EditableTextBlock : ContentControl
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(EditableTextBlock),
+            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly RoutedEvent EditableTextChangedEvent = EventManager.RegisterRoutedEvent("EditableTextChanged",
+            RoutingStrategy.Bubble, typeof(EditableTextChangedEventHandler), typeof(EditableTextBlock));
+
+        private readonly TextBlock _textBlock = new TextBlock();
+        private readonly LenTextBox _textBox = new LenTextBox();
+
+        public EditableTextBlock()
+        {
+            _textBlock.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
+            _textBox.KeyDown += new KeyEventHandler(TextBox_KeyDown);
+            _textBox.LostKeyboardFocus += new KeyboardFocusChangedEventHandler((s, e) => EndEdit(true));
+            Content = _textBlock;
+        }
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        public event EditableTextChangedEventHandler EditableTextChanged
+        {
+            add { AddHandler(EditableTextChangedEvent, value); }
+            remove { RemoveHandler(EditableTextChangedEvent, value); }
+        }
+
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (Content == _textBlock)
+            {
+                _textBox.Text = Text;
+                Content = _textBox;
+                Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
+                {
+                    _textBox.Focus();
+                    _textBox.SelectAll();
+                }));
+                e.Handled = true;
+            }
+        }
+
+        private void TextBox_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter || e.Key == Key.Escape)
+            {
+                EndEdit(e.Key == Key.Enter);
+                e.Handled = true;
+            }
+        }
+
+        private void EndEdit(bool commit)
+        {
+            if (Content != _textBox)
+            {
+                return;
+            }
+            Content = _textBlock;
+            if (commit)
+            {
+                string oldValue = Text;
+                Text = _textBox.Text;
+                RaiseEvent(new EditableTextChangedEventArgs(EditableTextChangedEvent, oldValue, _textBox.Text));
+            }
+        }
+    }
+}
