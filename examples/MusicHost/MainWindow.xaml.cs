@@ -152,6 +152,17 @@ namespace MusicHost
             e.Handled = true;
         }
 
+        // The Delete key runs the main menu's Delete entry (text boxes keep the key for themselves).
+        private void Content_KeyDown(object sender, KeyEventArgs e)
+        {
+            MenuEntry delete = _host.MainMenu.Entries.FirstOrDefault(m => m.SubMenu == Kies.Locale.Resources.Res.MNU_Delete);
+            if (e.Key == Key.Delete && delete != null && delete.Command.CanExecute(null))
+            {
+                delete.Command.Execute(null);
+                e.Handled = true;
+            }
+        }
+
         private void Player_Click(object sender, RoutedEventArgs e)
         {
             Player player = _host.Player;

@@ -56,6 +56,7 @@ namespace Kies.Plugin.MusicManager
                 ListViewVisibility = Visibility.Collapsed;
                 ThumbnailViewVisibility = Visibility.Collapsed;
                 SearchNoResultViewVisibility = Visibility.Collapsed;
+                SearchResultViewVisibility = Visibility.Collapsed;
                 DetailViewVisibility = Visibility.Collapsed;
                 GroupTabVisibility = Visibility.Collapsed;
 
@@ -815,10 +816,6 @@ namespace Kies.Plugin.MusicManager
                 {
                     OnThumbnailViewItemsSelectionChanged();
                 }
-
-                // This reads the shared MusicThumbnailSize and stores it under the current
-                // grouping, which overwrites that grouping's own saved size.
-                ThumbnailSliderValue = Kies.Plugin.MusicManager.Properties.Settings.Default.MusicThumbnailSize;
             }
         }
         #endregion
@@ -894,13 +891,14 @@ namespace Kies.Plugin.MusicManager
             // The group table is rebuilt before the base completion handler runs, so the tiles
             // include the newly added songs.
             SetProfitMusicGroupTable();
-
+            OnPropertyChanged("MusicListViewVisibility");
 
             base.AddMediaItemsWorkerThreadCompleted(response);
             EndBatTest(response);
+            // Left on the UI thread, after the add's own test result is reported.
+            ShowDuplicated = false;
             Sortupdate = true;
             _isAddComplete = true;
-            OnPropertyChanged("MusicListViewVisibility");
         }
 
         public override bool RedirectFile(string filePath, bool showPopup, out string redirected)

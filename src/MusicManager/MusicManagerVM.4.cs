@@ -63,7 +63,7 @@ namespace Kies.Plugin.MusicManager
                     return;
                 }
                 MakeSimilarSongDlg MakeSimilarSongDlg1 = new MakeSimilarSongDlg();
-                MakeSimilarSongDlgVM MakeSimilarSongDlgVM1 = new MakeSimilarSongDlgVM(this, GetSimilarSongConditionDlgVM1.LimitDetailText, GetSimilarSongConditionDlgVM1.LimitPropertySelectedIndex);
+                MakeSimilarSongDlgVM MakeSimilarSongDlgVM1 = new MakeSimilarSongDlgVM(this, GetSimilarSongConditionDlgVM1.limitCheked ? GetSimilarSongConditionDlgVM1.LimitDetailText : int.MaxValue, GetSimilarSongConditionDlgVM1.LimitPropertySelectedIndex);
                 MakeSimilarSongDlg1.DataContext = MakeSimilarSongDlgVM1;
                 KiesPopupFrame.Show(Application.Current.MainWindow, MakeSimilarSongDlg1, Res.MNU_NewMoodPlaylist);
             }
@@ -374,7 +374,6 @@ namespace Kies.Plugin.MusicManager
             }
 
             base.AddMediaItemsWorker(addMediaItemsParameter);
-            ShowDuplicated = false;
         }
 
         public override void DeleteItemsWorker(object deleteItemsParameter)
@@ -844,6 +843,9 @@ namespace Kies.Plugin.MusicManager
         {
             Player.Stop();
             ResetPlayState();
+            ActionResponse response = new ActionResponse();
+            response.Parameter.ErrorCode = Player.CurrentPlayState == PlayStates.Stop ? BATErrorCode.BAT_TEST_SUCCEEDED : BATErrorCode.BAT_TEST_FAILED;
+            EndBatTest(response);
         }
 
         public void SetPlayState(string filePath, PlayStates playState)

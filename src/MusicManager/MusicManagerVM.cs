@@ -852,8 +852,23 @@ namespace Kies.Plugin.MusicManager
             }
         }
 
+        /// <summary>
+        /// Lyrics held only in a file's tags (which enable the command too) are cleared there; the
+        /// lyrics store's are removed on the worker.
+        /// </summary>
         public void RemoveLyrics()
         {
+            AudioMetadata metaData;
+            foreach (DataRowView row in SelectedItems)
+            {
+                string filePath = GetFilePath(row);
+                if (!Plugin.PluginHost.LyricsHelper.Lyrics.HasLyrics(filePath) && Plugin.PluginHost.MetadataManager.GetAudioMetadata(filePath, out metaData) && !string.IsNullOrEmpty(metaData.Lyrics))
+                {
+                    metaData.Lyrics = null;
+                    Plugin.PluginHost.MetadataManager.SetMetadata(filePath, metaData, true, false);
+                    MyContentsDB.SetDataRowValue(filePath, "Lyrics", false);
+                }
+            }
             _RemoveLyricTaskProvider = new TaskProvider();
             _RemoveLyricsThread = StartLyricsThread(_RemoveLyricTaskProvider, _RemoveLyricsResetEvent, _lyricsCommunicator.RequestRemoveLyricsAsync, true);
         }

@@ -625,11 +625,11 @@ namespace Kies.Plugin.MusicManager
                 if ((bool)e.NewValue)
                 {
                     ui_rdbList.IsEnabled = false;
-                    ui_rdbThumbnail.IsEnabled = false;
+                    ui_rdbThumbnail.SetCurrentValue(IsEnabledProperty, false);
                     return;
                 }
                 ui_rdbList.IsEnabled = true;
-                ui_rdbThumbnail.IsEnabled = true;
+                ui_rdbThumbnail.SetCurrentValue(IsEnabledProperty, VM.IsThumbnailModeAvailable);
                 if (Properties.Settings.Default.MusicListViewType == (int)MusicListView.List)
                 {
                     ui_rdbList.IsChecked = true;
@@ -1717,6 +1717,13 @@ namespace Kies.Plugin.MusicManager
 
         private ToggleButton previousToggleBtn;
 
+        // The view model's menu unchecks the button when it closes; the list's own menu and drag work again.
+        private void OnGenreAndEqualizerToggleButtonUnchecked(object sender, RoutedEventArgs e)
+        {
+            ui_lsvList.IsShowingOtherContextMenu = false;
+            ui_lsvList.IsShowingContextMenu = false;
+        }
+
         /// <summary>
         /// Right-click closes the button's own menu and opens the list's context menu instead.
         /// </summary>
@@ -1773,6 +1780,7 @@ namespace Kies.Plugin.MusicManager
                     this.ListSortType = e;
                 }
             }
+            VM.RefreshPlayList();
         }
 
         private void ui_brdTabArea_SizeChanged(object sender, SizeChangedEventArgs e)

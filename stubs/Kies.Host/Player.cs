@@ -104,12 +104,16 @@ namespace Kies.Host
             }
         }
 
+        /// <summary>
+        /// A new mode enables next and previous again; the owner plug-in may turn them off (repeat one song).
+        /// </summary>
         public RepeatTypeEnum RepeatType
         {
             get { return _repeatType; }
             set
             {
                 _repeatType = value;
+                IsEnableNextButton = IsEnablePrevButton = true;
                 OnPropertyChanged("RepeatType");
                 if (RepeatTypeChanged != null)
                 {
@@ -154,7 +158,8 @@ namespace Kies.Host
         }
 
         /// <summary>
-        /// Resumes a paused song; when stopped, plays the open file or else the play list's current item.
+        /// Resumes a paused song; when stopped, plays the open file or else the play list's current item (its first
+        /// when none is current).
         /// </summary>
         public void Play()
         {
@@ -164,6 +169,7 @@ namespace Kies.Host
             }
             if (_media == null && PlayListProvider != null)
             {
+                PlayListProvider.UpdatePlaylist();
                 SetCurrentItem();
             }
             Start();

@@ -307,6 +307,11 @@ namespace Kies.Plugin.ContentsManagerLib
                 data = dataObject.GetData(DataFormats.FileDrop);
             }
             IEnumerable items = data is string || data is DataRowView ? new[] { data } : data as IEnumerable;
+            // Group tiles (rows without a FilePath) stand for their songs, the selected items.
+            if (items != null && items.OfType<DataRowView>().Any(r => !r.Row.Table.Columns.Contains("FilePath")))
+            {
+                items = SelectedItems;
+            }
             return items == null ? new string[0] : items.Cast<object>().Select(o => o as string ?? GetFilePath(o as DataRowView)).Where(f => f != null).ToArray();
         }
 

@@ -288,18 +288,19 @@ namespace Kies.Plugin.ContentsManagerLib
             Plugin.PluginHost.PluginTree.SelectPlaylist(Plugin, name);
         }
 
+        // The library is shown first, so leaving the playlist still finds it in the database.
         private bool DeletePlaylist(IPluginPlaylist playlist)
         {
-            if (!MyContentsDB.DeletePlaylist(playlist.Name))
-            {
-                return false;
-            }
-            PlaylistList.Remove(playlist);
             if (playlist == SelectedPlaylist)
             {
                 Plugin.PluginHost.PluginTree.GotoPlugin(Plugin);
                 OnPlaylistSelected(null, true);
             }
+            if (!MyContentsDB.DeletePlaylist(playlist.Name))
+            {
+                return false;
+            }
+            PlaylistList.Remove(playlist);
             return true;
         }
 

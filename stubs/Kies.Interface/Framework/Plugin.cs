@@ -122,7 +122,6 @@ namespace Kies.Interface.Framework
 
         public virtual bool DoBasicTest(ActionRequest request)
         {
-            BatActionID = request.ActionID;
             return Enum.IsDefined(typeof(BATAction), request.Action);
         }
     }

@@ -17,13 +17,36 @@ namespace Kies.Interface.Framework
         void Complete();
     }
 
-    public class TaskProvider : ITaskProvider
+    /// <summary>
+    /// Title and Current tell the host's progress area when they change.
+    /// </summary>
+    public class TaskProvider : Kies.MVVM.ViewModelBase, ITaskProvider
     {
+        private string _title;
+        private int _current;
+
         public event Action<ITaskProvider> Aborted;
         public event Action<ITaskProvider> Completed;
 
-        public string Title { get; set; }
-        public int Current { get; set; }
+        public string Title
+        {
+            get { return _title; }
+            set
+            {
+                _title = value;
+                OnPropertyChanged("Title");
+            }
+        }
+
+        public int Current
+        {
+            get { return _current; }
+            set
+            {
+                _current = value;
+                OnPropertyChanged("Current");
+            }
+        }
         public bool IsShowAbortButton { get; set; }
         public bool IsAborted { get; private set; }
 

@@ -1,5 +1,6 @@
 // Stand-in for the host UI library's in-place text editor (Kies.UI.Controls.EditableTextBlock) and its text box.
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -29,22 +30,27 @@ namespace Kies.UI.Controls
     }
 
     /// <summary>
-    /// Shows Text; a double-click edits it in a LenTextBox. Enter or leaving the box sets Text and
-    /// raises EditableTextChanged with the old and new text; Escape drops the edit.
+    /// Shows Text; a click on it in a list item that was already selected edits it in a LenTextBox,
+    /// once the double-click time has passed without a second click (a double-click stays the
+    /// list's). Enter or leaving the box shows the new text and raises EditableTextChanged with the
+    /// old and new text, for the owner to store; Escape drops the edit.
     /// </summary>
     public class EditableTextBlock : ContentControl
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(EditableTextBlock),
-            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(string.Empty));
 
         public static readonly RoutedEvent EditableTextChangedEvent = EventManager.RegisterRoutedEvent("EditableTextChanged",
             RoutingStrategy.Bubble, typeof(EditableTextChangedEventHandler), typeof(EditableTextBlock));
 
         private readonly TextBlock _textBlock = new TextBlock();
         private readonly LenTextBox _textBox = new LenTextBox();
+        private readonly DispatcherTimer _editTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(GetDoubleClickTime()) };
+        private bool _isSelectedOnPress;
 
         public EditableTextBlock()
         {
+            _editTimer.Tick += (s, e) => BeginEdit();
             _textBlock.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
             _textBox.KeyDown += new KeyEventHandler(TextBox_KeyDown);
             _textBox.LostKeyboardFocus += new KeyboardFocusChangedEventHandler((s, e) => EndEdit(true));
@@ -63,20 +69,43 @@ namespace Kies.UI.Controls
             remove { RemoveHandler(EditableTextChangedEvent, value); }
         }
 
-        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        [DllImport("user32.dll")]
+        private static extern uint GetDoubleClickTime();
+
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnMouseDoubleClick(e);
-            if (Content == _textBlock)
+            base.OnPreviewMouseLeftButtonDown(e);
+            _editTimer.Stop();
+            ListBoxItem item = ItemsControl.ContainerFromElement(null, this) as ListBoxItem;
+            _isSelectedOnPress = e.ClickCount == 1 && item != null && item.IsSelected;
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (_isSelectedOnPress && Content == _textBlock)
             {
-                _textBox.Text = Text;
-                Content = _textBox;
-                Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
-                {
-                    _textBox.Focus();
-                    _textBox.SelectAll();
-                }));
-                e.Handled = true;
+                _editTimer.Start();
             }
+            _isSelectedOnPress = false;
+        }
+
+        protected override void OnMouseLeave(MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            _editTimer.Stop();
+        }
+
+        private void BeginEdit()
+        {
+            _editTimer.Stop();
+            _textBox.Text = Text;
+            Content = _textBox;
+            Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
+            {
+                _textBox.Focus();
+                _textBox.SelectAll();
+            }));
         }
 
         private void TextBox_KeyDown(object sender, KeyEventArgs e)
@@ -98,7 +127,7 @@ namespace Kies.UI.Controls
             if (commit)
             {
                 string oldValue = Text;
-                Text = _textBox.Text;
+                SetCurrentValue(TextProperty, _textBox.Text);
                 RaiseEvent(new EditableTextChangedEventArgs(EditableTextChangedEvent, oldValue, _textBox.Text));
             }
         }
