@@ -122,7 +122,7 @@ namespace MusicHost
         private void Tree_Drag(object sender, DragEventArgs e)
         {
             IPluginPlaylist playlist = PlaylistAt(e.OriginalSource);
-            DropInfo info = new DropInfo { Data = e.Data.GetData(typeof(IList)) ?? e.Data, TargetItem = playlist, IsDragging = e.RoutedEvent == DragOverEvent };
+            DropInfo info = new DropInfo { Data = e.Data.GetData(typeof(IList)) ?? e.Data, IsDragging = e.RoutedEvent == DragOverEvent };
             if (playlist != null && info.IsDragging)
             {
                 _plugin.OnDragOver(info, playlist);

@@ -8,19 +8,18 @@ namespace Kies.Host
     public class KiesLogger : IKiesLogger
     {
         private readonly object _lock = new object();
+        private readonly string _filePath;
 
         public KiesLogger(string filePath)
         {
-            FilePath = filePath;
+            _filePath = filePath;
         }
-
-        public string FilePath { get; private set; }
 
         public void Log(string message)
         {
             lock (_lock)
             {
-                File.AppendAllText(FilePath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff ") + message + Environment.NewLine);
+                File.AppendAllText(_filePath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff ") + message + Environment.NewLine);
             }
         }
     }

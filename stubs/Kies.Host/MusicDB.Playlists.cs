@@ -1,5 +1,4 @@
 // Stand-in for the host's library database, playlists (IMediaDB, IMusicDB): user playlists keep their songs in order, smart playlists keep their conditions (SmartPlaylistProperty as XML) and are computed from the library.
-using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;

@@ -185,12 +185,6 @@ namespace Kies.Host
             UpdateTable();
         }
 
-        public string GetRichInfoXMLInfo(string id)
-        {
-            DataRow row = _richInfo.Rows.Find(id);
-            return row == null ? null : row["Xml"] as string;
-        }
-
         /// <summary>
         /// Commits every change and writes the whole library file.
         /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host's shared player (IPlayerControl). It plays no sound: a clock stands in for the audio output, so the position runs while playing and a track ends after its playing time (read from the file); it keeps the player's state and raises the player's and its play list's events as the host's player does.
+// Stand-in for the host's shared player (IPlayerControl): plays no sound; a clock runs the position and ends a track after its playing time, and the player's and play list's events are raised as the host's player raises them.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -18,7 +18,6 @@ namespace Kies.Host
         public PluginHost(string dataFolder)
         {
             Directory.CreateDirectory(dataFolder);
-            DataFolder = dataFolder;
             CatalogueFolder = Path.Combine(Path.GetDirectoryName(typeof(PluginHost).Assembly.Location), "Catalogue");
 
             KiesLogger = new KiesLogger(Path.Combine(dataFolder, "host.log"));
@@ -40,9 +39,7 @@ namespace Kies.Host
 
         public event Action<ActionResponse> BasicTestReported;
 
-        public string DataFolder { get; private set; }
         public string CatalogueFolder { get; private set; }
-        public ActionResponse LastBasicTestResult { get; private set; }
 
         public LyricsHelper LyricsHelper { get; private set; }
         public Player Player { get; private set; }
@@ -76,7 +73,6 @@ namespace Kies.Host
 
         public void ReportBasicTestResult(ActionResponse response)
         {
-            LastBasicTestResult = response;
             KiesLogger.Log(string.Format("Basic test {0}: {1}", response.ActionID, response.Parameter.ErrorCode));
             if (BasicTestReported != null)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the host's plug-in tree (IPluginTree): remembers the current plug-in and playlist and tells the host window to show them.
+// Stand-in for the host's plug-in tree (IPluginTree): remembers the current plug-in and tells the host window to show it.
 using System;
 using Kies.Interface.Framework;
 
@@ -12,7 +12,6 @@ namespace Kies.Host
         public event Action<IPlugin, string> SelectionRequested;
 
         public IPlugin CurrentPlugin { get; private set; }
-        public string CurrentPlaylistName { get; private set; }
 
         public void GotoPlugin(IPlugin plugin)
         {
@@ -27,7 +26,6 @@ namespace Kies.Host
         private void Select(IPlugin plugin, string playlistName)
         {
             CurrentPlugin = plugin;
-            CurrentPlaylistName = playlistName;
             if (SelectionRequested != null)
             {
                 SelectionRequested(plugin, playlistName);

@@ -38,14 +38,6 @@ namespace Kies.Plugin.MusicManager.Properties
 
         [UserScopedSetting]
         [DefaultSettingValue("178.5")]
-        public double MusicThumbnailSize
-        {
-            get { return (double)this["MusicThumbnailSize"]; }
-            set { this["MusicThumbnailSize"] = value; }
-        }
-
-        [UserScopedSetting]
-        [DefaultSettingValue("178.5")]
         public double MusicAlbumThumbnailSize
         {
             get { return (double)this["MusicAlbumThumbnailSize"]; }

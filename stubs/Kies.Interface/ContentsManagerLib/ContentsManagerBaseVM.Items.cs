@@ -37,16 +37,7 @@ namespace Kies.Plugin.ContentsManagerLib
             get { return Command(x => AddFilesCommand_Executed()); }
         }
 
-        public virtual void AddFilesCommand_Executed()
-        {
-            IOpenFileDialog dialog = Plugin.PluginHost.CommonDialog.OpenFileDlg;
-            dialog.IsMultiSelect = true;
-            dialog.SetFilter(EMediaType.FILE_AUDIO, EMediaType.FILE_AUDIO_SUPPORTED);
-            if (dialog.ShowDialog())
-            {
-                AddMediaItems(dialog.FileNames, true, null);
-            }
-        }
+        public abstract void AddFilesCommand_Executed();
 
         public ICommand AddFolderCommand
         {
@@ -288,15 +279,9 @@ namespace Kies.Plugin.ContentsManagerLib
             MyContentsDB.SetDataRowValue(filePath, columnName, newValue);
         }
 
-        protected virtual byte[] GetThumbnail(DataRowView row)
-        {
-            return GetThumbnail(row.Row);
-        }
+        protected abstract byte[] GetThumbnail(DataRowView row);
 
-        protected virtual byte[] GetThumbnail(DataRow row)
-        {
-            return row["AlbumArt"] as byte[];
-        }
+        protected abstract byte[] GetThumbnail(DataRow row);
 
         // File paths from dropped files (IDataObject / string[]), rows, or lists of rows.
         private string[] GetDropFiles(object data)
@@ -318,11 +303,6 @@ namespace Kies.Plugin.ContentsManagerLib
         #endregion
 
         #region Device
-
-        public ICommand TransferToDeviceMenuMouseDownCommand
-        {
-            get { return Command(x => TransferToDevice(GetDropFiles(SelectedItems)), TransferToDeviceMenuMouseDownCommand_CanExecute); }
-        }
 
         public bool TransferToDeviceMenuMouseDownCommand_CanExecute(object sender)
         {
@@ -383,10 +363,10 @@ namespace Kies.Plugin.ContentsManagerLib
             AddToPlaylist(playlist, GetDropFiles(dropInfo.Data));
         }
 
-        // Dragged songs, or all songs of the dragged playlist, travel as file paths.
+        // The selected songs, or all songs of the dragged playlist, travel as file paths.
         public void StartDrag(DragInfo dragInfo, IPluginPlaylist playlist)
         {
-            string[] files = dragInfo.SourceItems != null || playlist == null ? GetDropFiles(dragInfo.SourceItems ?? SelectedItems) : GetPlaylistFiles(playlist);
+            string[] files = playlist == null ? GetDropFiles(SelectedItems) : GetPlaylistFiles(playlist);
             dragInfo.Data = files;
             dragInfo.Effects = files.Length > 0 ? DragDropEffects.Copy : DragDropEffects.None;
         }

@@ -41,15 +41,7 @@ namespace Kies.Plugin.ContentsManagerLib
             SetDefaultPlayList();
         }
 
-        public virtual void SetDefaultPlayList()
-        {
-            if (!PlaylistList.Any(p => p.PlaylistType == EPlaylistType.AutoPlaylist))
-            {
-                SmartPlaylistProperty property = new SmartPlaylistProperty(UniqueName("Recently added"), MyContentsType, true);
-                property.SmartPlaylistConditionList.Add(new SmartPlaylistInfo(SmartPlayCondition.RegistDate, ConditionCompare.ThisWeek, false, null, null));
-                AddDefaultPlayList(property);
-            }
-        }
+        public abstract void SetDefaultPlayList();
 
         public void AddDefaultPlayList(SmartPlaylistProperty property)
         {

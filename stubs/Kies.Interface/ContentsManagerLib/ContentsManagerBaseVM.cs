@@ -7,7 +7,6 @@ using System.Data;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Kies.Interface.Database;
@@ -40,7 +39,6 @@ namespace Kies.Plugin.ContentsManagerLib
         private bool _isExistTransferDeviceTargetItems;
         private bool _isRefreshed;
         private bool _isNeedListViewRefresh;
-        private bool _sortupdate;
 
         public ContentsManagerBaseVM(IPlugin plugin, EContentsType contentsType)
         {
@@ -139,19 +137,7 @@ namespace Kies.Plugin.ContentsManagerLib
             get { return SelectedPlaylist != null && SelectedPlaylist.PlaylistType != EPlaylistType.User; }
         }
 
-        public virtual string SearchText
-        {
-            get { return _searchText; }
-            set
-            {
-                if (_searchText != value)
-                {
-                    _searchText = value ?? string.Empty;
-                    RunBgwSearch();
-                    OnPropertyChanged("SearchText");
-                }
-            }
-        }
+        public abstract string SearchText { get; set; }
 
         public ListSortDirection SortType
         {
@@ -159,11 +145,7 @@ namespace Kies.Plugin.ContentsManagerLib
             set { SetValue(ref _sortType, value); }
         }
 
-        public virtual bool Sortupdate
-        {
-            get { return _sortupdate; }
-            set { SetValue(ref _sortupdate, value); }
-        }
+        public abstract bool Sortupdate { get; set; }
 
         public virtual bool IsNeedListViewRefresh
         {
@@ -365,11 +347,7 @@ namespace Kies.Plugin.ContentsManagerLib
             worker.RunWorkerAsync();
         }
 
-        public virtual void OnBgwSearchRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            OnSearchTextChanged();
-            _filterPendingFlag = false;
-        }
+        public abstract void OnBgwSearchRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e);
 
         public void OnSearchTextChanged()
         {
@@ -395,87 +373,44 @@ namespace Kies.Plugin.ContentsManagerLib
 
         #region View commands
 
-        public ICommand ShowListViewCommand
-        {
-            get { return Command(ShowListViewCommand_Execute); }
-        }
+        public abstract void ShowListViewCommand_Execute(object sender);
 
-        public virtual void ShowListViewCommand_Execute(object sender)
-        {
-            IsThumbnailViewSelected = false;
-        }
-
-        public ICommand ShowThumbnailViewCommand
-        {
-            get { return Command(ShowThumbnailViewCommand_Execute); }
-        }
-
-        public virtual void ShowThumbnailViewCommand_Execute(object sender)
-        {
-            IsThumbnailViewSelected = true;
-        }
+        public abstract void ShowThumbnailViewCommand_Execute(object sender);
 
         public ICommand ListViewCheckedCommand
         {
             get { return Command(ListViewCheckedCommand_Execute); }
         }
 
-        public virtual void ListViewCheckedCommand_Execute(object sender)
-        {
-            ShowListViewCommand_Execute(sender);
-        }
+        public abstract void ListViewCheckedCommand_Execute(object sender);
 
         public ICommand ThumnailViewCheckedCommand
         {
             get { return Command(ThumnailViewCheckedCommand_Execute); }
         }
 
-        public virtual void ThumnailViewCheckedCommand_Execute(object sender)
-        {
-            ShowThumbnailViewCommand_Execute(sender);
-        }
+        public abstract void ThumnailViewCheckedCommand_Execute(object sender);
 
         public ICommand ThumbnailIncreaseSort
         {
             get { return Command(x => ThumbnailIncreaseSort_Executed()); }
         }
 
-        public virtual void ThumbnailIncreaseSort_Executed()
-        {
-            SortType = ListSortDirection.Ascending;
-        }
+        public abstract void ThumbnailIncreaseSort_Executed();
 
         public ICommand ThumbnailDecreaseSort
         {
             get { return Command(x => ThumbnailDecreaseSort_Executed()); }
         }
 
-        public virtual void ThumbnailDecreaseSort_Executed()
-        {
-            SortType = ListSortDirection.Descending;
-        }
+        public abstract void ThumbnailDecreaseSort_Executed();
 
         public ICommand DoubleClickCommand
         {
             get { return Command(DoubleClickCommand_Executed); }
         }
 
-        // Opens the row under the mouse.
-        public virtual void DoubleClickCommand_Executed(object sender)
-        {
-            MouseButtonEventArgs e = sender as MouseButtonEventArgs;
-            FrameworkElement element = e != null ? e.OriginalSource as FrameworkElement : null;
-            if (element != null && element.DataContext is DataRowView)
-            {
-                SelectedItem = element.DataContext;
-                OpenCommand_Execute(null);
-            }
-        }
-
-        public ICommand OpenCommand
-        {
-            get { return Command(OpenCommand_Execute); }
-        }
+        public abstract void DoubleClickCommand_Executed(object sender);
 
         // Plays the selected row, from the player's list when the row is in it.
         public void OpenCommand_Execute(object sender)

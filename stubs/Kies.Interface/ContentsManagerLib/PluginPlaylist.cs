@@ -7,7 +7,6 @@ namespace Kies.Plugin.ContentsManagerLib
 {
     public enum ManagerType
     {
-        Local,
         Music
     }
 
