@@ -117,14 +117,12 @@ namespace Kies.Plugin.MusicManager.Popup
         public void OKCommand_Execute(object sender)
         {
             string name = PlaylistName.Trim();
-            if (_musicManagerVM.PlaylistTable.Rows.Find(new object[] { name, _musicManagerVM.MyContentsType }) != null
-                || !_musicManagerVM.MyContentsDB.AddPlaylist(name, EPlaylistType.User))
+            PluginPlaylist playlist = _musicManagerVM.AddPlaylist(name, EPlaylistType.User, null);
+            if (playlist == null)
             {
                 StatusText = string.Format("The playlist \"{0}\" already exists.", name);
                 return;
             }
-            PluginPlaylist playlist = new PluginPlaylist(name, EPlaylistType.User, null, _musicManagerVM.UserPlaylistContextMenu);
-            ((IPlaylistFramework)_musicManagerVM.Plugin).PlaylistList.Add(playlist);
             _musicManagerVM.AddToPlaylist(playlist, _songs.Select(row => row.Field<string>("FilePath")).ToArray());
             _musicManagerVM.Plugin.PluginHost.PluginTree.SelectPlaylist(_musicManagerVM.Plugin, name);
 

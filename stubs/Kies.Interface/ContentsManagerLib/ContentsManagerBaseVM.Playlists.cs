@@ -252,7 +252,7 @@ namespace Kies.Plugin.ContentsManagerLib
             return added;
         }
 
-        private PluginPlaylist AddPlaylist(string name, EPlaylistType type, SmartPlaylistProperty property)
+        public PluginPlaylist AddPlaylist(string name, EPlaylistType type, SmartPlaylistProperty property)
         {
             if (string.IsNullOrWhiteSpace(name) || PlaylistExists(name)
                 || !(property == null ? MyContentsDB.AddPlaylist(name, type) : MyContentsDB.AddSmartPlaylist(property)))
