@@ -393,11 +393,12 @@ namespace Kies.Plugin.MusicManager
         }
 
         /// <summary>
-        /// Called once from Init, after base.Init has filled the playlists: subscribes the player
-        /// and play-list handlers, and the lyrics requests' Completed events before any request.
+        /// Called once from Init: fills the playlists, then subscribes the player and play-list
+        /// handlers, and the lyrics requests' Completed events before any request.
         /// </summary>
-        private new void InitializePlayList()
+        public override void InitializePlayList()
         {
+            base.InitializePlayList();
             Player.Played += Player_Played;
             Player.Paused += Player_Paused;
             Player.Ended += Player_Ended;
@@ -775,18 +776,6 @@ namespace Kies.Plugin.MusicManager
         public bool IsPlaying
         {
             get { return Player.IsPlaying && Player.OwnerPlugin == base.Plugin; }
-        }
-
-        public ICommand PauseCommand
-        {
-            get
-            {
-                if (_PauseCommand == null)
-                {
-                    _PauseCommand = new RelayCommand((execute) => { PauseCommand_Execute(); }, (canexecute) => { return true; });
-                }
-                return _PauseCommand;
-            }
         }
 
         public void PauseCommand_Execute()

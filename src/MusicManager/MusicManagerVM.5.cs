@@ -727,6 +727,7 @@ namespace Kies.Plugin.MusicManager
         /// </summary>
         public override void SetProfitTable()
         {
+            OnPropertyChanged("MusicListViewVisibility");
             if (SelectedPlaylist != null
                 && SelectedPlaylist.PlaylistType == EPlaylistType.Smart)
             {

@@ -480,6 +480,8 @@ namespace Kies.Plugin.MusicManager
         private void ui_lsvList_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             VM.ContextMenuOpeningCommand.Execute(e);
+            // The song menu opens only over a selection; a column header's own menu always opens.
+            e.Handled = !VM.IsShowMainContextMenu && VisualTreeSearch.FindByParentType((DependencyObject)e.OriginalSource, typeof(GridViewColumnHeader)) == null;
         }
 
         private void OnListPreviewKeyDown(object sender, KeyEventArgs e)

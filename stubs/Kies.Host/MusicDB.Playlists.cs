@@ -183,6 +183,9 @@ namespace Kies.Host
             return _playlists.Rows.Find(new object[] { playlistName, (int)EContentsType.Music });
         }
 
+        /// <summary>
+        /// A change written into the copy reaches the library's row with the same FilePath.
+        /// </summary>
         private DataTable CopyRows(IEnumerable<DataRow> rows)
         {
             DataTable copy = _music.Clone();
@@ -191,6 +194,14 @@ namespace Kies.Host
                 copy.ImportRow(row);
             }
             copy.AcceptChanges();
+            copy.ColumnChanged += (sender, e) =>
+            {
+                DataRow row = _music.Rows.Find(e.Row["FilePath"]);
+                if (row != null)
+                {
+                    row[e.Column.ColumnName] = e.ProposedValue;
+                }
+            };
             return copy;
         }
 

@@ -20,6 +20,7 @@ namespace Kies.Host
         private readonly Stopwatch _clock = new Stopwatch();
         private readonly Timer _timer;
         private MediaPlayControl _media;
+        private PlaylistProviderBase _playListProvider;
         private TimeSpan _position;
         private PlayStates _playState;
         private RepeatTypeEnum _repeatType;
@@ -49,7 +50,22 @@ namespace Kies.Host
             get { return _playList; }
         }
 
-        public PlaylistProviderBase PlayListProvider { get; set; }
+        /// <summary>
+        /// A play list handed over while a song is open stands on that song.
+        /// </summary>
+        public PlaylistProviderBase PlayListProvider
+        {
+            get { return _playListProvider; }
+            set
+            {
+                _playListProvider = value;
+                if (value != null && _media != null)
+                {
+                    value.Set(_media.Source, null, null);
+                }
+            }
+        }
+
         public IPlugin OwnerPlugin { get; set; }
         public bool IsEnableNextButton { get; set; }
         public bool IsEnablePrevButton { get; set; }

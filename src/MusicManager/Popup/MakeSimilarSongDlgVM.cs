@@ -26,7 +26,7 @@ namespace Kies.Plugin.MusicManager.Popup
             DataRow seed = ((DataRowView)vm.SelectedItem).Row;
             string genre = seed.Field<string>("Genre");
             string filter = "Genre = '" + vm.Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(genre) + "'";
-            IEnumerable<DataRow> candidates = new[] { seed }.Concat(vm.MyContentsDB.ContentsDataTable.Select(filter).Where(row => row != seed));
+            IEnumerable<DataRow> candidates = new[] { seed }.Concat(vm.MyContentsDB.ContentsDataTable.Select(filter).Where(row => row.Field<string>("FilePath") != seed.Field<string>("FilePath")));
 
             double total = 0;
             foreach (DataRow row in candidates)

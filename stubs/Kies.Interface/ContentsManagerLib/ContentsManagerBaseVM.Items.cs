@@ -85,7 +85,9 @@ namespace Kies.Plugin.ContentsManagerLib
             IsAddItemWorking = false;
             ShowLoadingAnimation = false;
             MyContentsDB.UpdateTable();
-            RefreshDefaultView();
+            // The view keeps its row filter (a group's in the detail view); its rows follow the table.
+            Plugin.StatusBarMessage = GetRefreshedContentInfo(ItemsTable.DefaultView);
+            IsNeedListViewRefresh = true;
             IsRefreshed = true;
             Sortupdate = true;
             EndBatTest(response);
@@ -218,7 +220,8 @@ namespace Kies.Plugin.ContentsManagerLib
             MyContentsDB.UpdateTable();
             SelectedItem = null;
             SelectedItems = new ArrayList();
-            RefreshDefaultView();
+            Plugin.StatusBarMessage = GetRefreshedContentInfo(ItemsTable.DefaultView);
+            IsNeedListViewRefresh = true;
             IsRefreshed = true;
             EndBatTest(response);
         }

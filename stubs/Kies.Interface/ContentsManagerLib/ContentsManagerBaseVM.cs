@@ -208,7 +208,6 @@ namespace Kies.Plugin.ContentsManagerLib
         public virtual void Init()
         {
             InitPluginContextMenu();
-            InitializePlayList();
         }
 
         public virtual void InitPluginContextMenu()

@@ -69,7 +69,6 @@ namespace Kies.Interface.Framework
         public IPluginHost PluginHost { get; private set; }
         public string PluginName { get; set; }
         public FrameworkElement MainView { get; set; }
-        public bool IsLoaded { get; private set; }
         public bool IsPluginTreeItemSelected { get; private set; }
         public string StatusBarMessage { get; set; }
         public string PluginTreeIconPath { get; set; }
@@ -94,12 +93,10 @@ namespace Kies.Interface.Framework
 
         public virtual void LoadPlugin()
         {
-            IsLoaded = true;
         }
 
         public virtual void UnloadPlugin()
         {
-            IsLoaded = false;
         }
 
         public virtual void OnPluginTreeItemSelected(bool isSelected)
