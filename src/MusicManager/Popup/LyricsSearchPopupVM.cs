@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Input;
 using Kies.Interface.Framework;
 using Kies.Interface.Multimedia.Metadata;
+using Kies.Locale.Resources;
 using Kies.MVVM;
 
 namespace Kies.Plugin.MusicManager.Popup
@@ -105,7 +106,7 @@ namespace Kies.Plugin.MusicManager.Popup
                 {
                     _foundLyricsFile = null;
                     FoundLyrics = string.Empty;
-                    StatusText = "No lyrics were found for this song.";
+                    StatusText = Res.MSG_NoLyricsFound;
                     return;
                 }
                 _foundLyricsFile = lyricsFileName;
@@ -121,7 +122,7 @@ namespace Kies.Plugin.MusicManager.Popup
                 IsBusy = false;
                 if (!isSuccess)
                 {
-                    StatusText = "The lyrics could not be registered.";
+                    StatusText = Res.MSG_FailRegisterLyrics;
                     return;
                 }
                 _view.DialogResult = true;
@@ -145,7 +146,7 @@ namespace Kies.Plugin.MusicManager.Popup
         public void SearchCommand_Execute(object sender)
         {
             IsBusy = true;
-            StatusText = "Searching...";
+            StatusText = Res.MSG_Searching;
             _lyricsParameter.Artist = SearchArtist;
             _lyricsParameter.Title = SearchTitle;
             _lyricsCommunicator.RequestSearchLyricsAsync(_lyricsParameter);

@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Input;
 using Kies.Interface.Framework;
+using Kies.Locale.Resources;
 using Kies.MVVM;
 using Kies.Plugin.ContentsManagerLib;
 
@@ -40,9 +41,9 @@ namespace Kies.Plugin.MusicManager.Popup
                 _songs.Add(row);
                 SongList.Add(string.Format("{0} - {1}", row.Field<string>("Title"), row.Field<string>("Artist")));
             }
-            _playlistName = string.Format("{0} ({1})", seed.Field<string>("Title"), string.IsNullOrEmpty(genre) ? "similar" : genre);
+            _playlistName = string.Format("{0} ({1})", seed.Field<string>("Title"), string.IsNullOrEmpty(genre) ? Res.MNU_Similar : genre);
             TimeSpan duration = _songs.Aggregate(TimeSpan.Zero, (sum, row) => sum + row.Field<TimeSpan>("Duration"));
-            SummaryText = string.Format("{0} songs, {1:0}:{2:00}:{3:00}", _songs.Count, Math.Floor(duration.TotalHours), duration.Minutes, duration.Seconds);
+            SummaryText = string.Format("{0}, {1:0}:{2:00}:{3:00}", string.Format(Res.MNU_SongCount, _songs.Count), Math.Floor(duration.TotalHours), duration.Minutes, duration.Seconds);
         }
 
         /// <summary>
@@ -120,7 +121,7 @@ namespace Kies.Plugin.MusicManager.Popup
             PluginPlaylist playlist = _musicManagerVM.AddPlaylist(name, EPlaylistType.User, null);
             if (playlist == null)
             {
-                StatusText = string.Format("The playlist \"{0}\" already exists.", name);
+                StatusText = string.Format(Res.MSG_ExistPlaylist, name);
                 return;
             }
             _musicManagerVM.AddToPlaylist(playlist, _songs.Select(row => row.Field<string>("FilePath")).ToArray());

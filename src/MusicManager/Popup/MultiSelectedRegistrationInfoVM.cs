@@ -1,5 +1,6 @@
 using System.IO;
 using System.Windows.Input;
+using Kies.Locale.Resources;
 using Kies.MVVM;
 using Kies.Plugin.MusicManager.Popup;
 using Microsoft.Win32;
@@ -129,7 +130,7 @@ namespace Kies.Plugin.ContentsManagerLib
         public void SelectAlbumArtCommand_Execute(object sender)
         {
             OpenFileDialog dialog = new OpenFileDialog();
-            dialog.Filter = "Images (*.jpg;*.jpeg;*.png;*.bmp;*.gif)|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
+            dialog.Filter = Res.MNU_ImageFileFilter;
             if (dialog.ShowDialog() == true)
             {
                 AlbumArt = File.ReadAllBytes(dialog.FileName);

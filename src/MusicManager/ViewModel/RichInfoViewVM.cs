@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using AMG.Lasso;
 using Kies.Interface.Framework;
+using Kies.Locale.Resources;
 using Kies.MVVM;
 
 namespace Kies.Plugin.MusicManager.ViewModel
@@ -118,7 +119,7 @@ namespace Kies.Plugin.MusicManager.ViewModel
                 string filter = "Artist = '" + _plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(artist) + "'";
                 DataRow[] songs = _plugin.PluginHost.MusicDB.ContentsDataTable.Select(filter);
                 Title = artist;
-                Artist = string.Format("{0} songs", songs.Length);
+                Artist = string.Format(Res.MNU_SongCount, songs.Length);
                 InfoTitle = Kies.Locale.Resources.Res.MNU_Album;
                 foreach (string album in songs.Select(song => song.Field<string>("Album")).Where(album => !string.IsNullOrEmpty(album)).Distinct().OrderBy(album => album))
                 {
