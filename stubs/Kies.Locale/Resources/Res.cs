@@ -3,15 +3,8 @@ namespace Kies.Locale.Resources
 {
     public static class Res
     {
-        public static string BTN_AddFiles { get { return "Add files"; } }
-        public static string BTN_AddFolder { get { return "Add folder"; } }
-        public static string BTN_Cancel { get { return "Cancel"; } }
-        public static string BTN_Change { get { return "Change..."; } }
-        public static string BTN_Confirm { get { return "Confirm"; } }
-        public static string BTN_Next { get { return "Next >"; } }
-        public static string BTN_OK { get { return "OK"; } }
-        public static string BTN_Previous { get { return "< Previous"; } }
-        public static string BTN_Register { get { return "Register"; } }
+        public static string MNU_AddFiles { get { return "Add files"; } }
+        public static string MNU_AddFolder { get { return "Add folder"; } }
         public static string MNU_AddedDate { get { return "Date Added"; } }
         public static string MNU_Album { get { return "Album"; } }
         public static string MNU_AlbumArt { get { return "Album art"; } }
@@ -20,7 +13,10 @@ namespace Kies.Locale.Resources
         public static string MNU_AutoFitColumn { get { return "Auto Fit Columns"; } }
         public static string MNU_AutoUpdateMusicInfo { get { return "Update the music info automatically"; } }
         public static string MNU_BuyMusic { get { return "Buy Music"; } }
+        public static string MNU_Cancel { get { return "Cancel"; } }
+        public static string MNU_Change { get { return "Change..."; } }
         public static string MNU_ChooseMusicInfo { get { return "Choose the music info for each song"; } }
+        public static string MNU_Confirm { get { return "Confirm"; } }
         public static string MNU_Date { get { return "Date"; } }
         public static string MNU_Delete { get { return "Delete"; } }
         public static string MNU_DeleteLyrics { get { return "Delete Lyrics"; } }
@@ -51,13 +47,17 @@ namespace Kies.Locale.Resources
         public static string MNU_NewMoodPlaylist { get { return "New Mood Playlist"; } }
         public static string MNU_NewMusicPlaylist { get { return "New Music Playlist"; } }
         public static string MNU_NewSmartMusicPlaylist { get { return "New Smart Music Playlist"; } }
+        public static string MNU_Next { get { return "Next >"; } }
         public static string MNU_NotAssignedSearchResult { get { return "Do not assign"; } }
         public static string MNU_Notice { get { return "Notice"; } }
         public static string MNU_NumOfItems { get { return "Number of Items"; } }
+        public static string MNU_OK { get { return "OK"; } }
         public static string MNU_PlayCount { get { return "Play Count"; } }
         public static string MNU_PlayingTime { get { return "Playing Time"; } }
         public static string MNU_Preference { get { return "Preference"; } }
+        public static string MNU_Previous { get { return "< Previous"; } }
         public static string MNU_RecentlyImportedMusic { get { return "Recently Imported Music"; } }
+        public static string MNU_Register { get { return "Register"; } }
         public static string MNU_RegisterLyrics { get { return "Register Lyrics"; } }
         public static string MNU_ResetColumn { get { return "Reset Columns"; } }
         public static string MNU_RevisionDate { get { return "Date Modified"; } }
