@@ -65,7 +65,7 @@ namespace Kies.Plugin.MusicManager
                 String prevGenre = GenreAndEqualizerTargetItem["Genre"] as String;
 
                 if (String.IsNullOrEmpty(prevGenre))
-                    return;
+                    prevGenre = String.Empty;
 
                 if (!prevGenre.Equals(sender as string))
                 {

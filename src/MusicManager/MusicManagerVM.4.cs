@@ -322,7 +322,7 @@ namespace Kies.Plugin.MusicManager
 
         public override bool DelMediaFile(string filePath)
         {
-            base.DelMediaFile(filePath);
+            bool isDeleted = base.DelMediaFile(filePath);
 
             // The player is only reset when this plugin is on screen and the deleted file is the
             // one loaded; it then moves to the playlist's current entry, which may be null.
@@ -337,7 +337,7 @@ namespace Kies.Plugin.MusicManager
                 }
             }
 
-            return true;
+            return isDeleted;
         }
 
         public override void DeleteItemsWorkerThreadCompleted(ActionResponse response)

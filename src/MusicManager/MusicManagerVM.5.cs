@@ -505,7 +505,10 @@ namespace Kies.Plugin.MusicManager
                                 // group now has a different GroupName.
                                 SetProfitMusicGroupTable();
                             }
-                            catch (Exception) { }
+                            catch (Exception ex)
+                            {
+                                Trace.WriteLine(ex.Message + ex.StackTrace);
+                            }
                         }
                     }
                 }

@@ -228,7 +228,7 @@ namespace Kies.Plugin.MusicManager
 
         public bool MovePlayingItemCommand_CanExecute(object sender)
         {
-            if (Player.CurrentPlayState == PlayStates.Stop && Player.OwnerPlugin == Plugin)
+            if (Player.CurrentPlayState != PlayStates.Stop && Player.OwnerPlugin == Plugin)
             {
                 return true;
             }
@@ -266,9 +266,9 @@ namespace Kies.Plugin.MusicManager
                 var db = MyContentsDB as IMusicDB;
 
                 // GetDataRow is looked up by file path. If the playing source has no row in the
-                // music DB, musicInfo is null and the next line throws.
+                // music DB, musicInfo is null and no group matches.
                 DataRow musicInfo = db.GetDataRow(Player.Source);
-                string previousGroup = musicInfo.Field<string>(column);
+                string previousGroup = musicInfo?.Field<string>(column);
                 // If no group matches, the selection is left as it was.
                 for (int i = 0; i < MusicGroupTable.DefaultView.Count; i++)
                 {

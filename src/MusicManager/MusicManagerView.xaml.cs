@@ -1431,6 +1431,7 @@ namespace Kies.Plugin.MusicManager
                     }
                 }
             }
+            columnList.RemoveAll(gvc => view.Columns.Contains(gvc));
 
             foreach (SortableGridViewColumn gvc in view.Columns)
             {

@@ -130,6 +130,11 @@ namespace Kies.Plugin.MusicManager
                 DataRowView view = GetDataView(CurrentIndex);
                 if (view != null)
                 {
+                    if (view.Row.RowState == DataRowState.Deleted || view.Row.RowState == DataRowState.Detached)
+                    {
+                        return null;
+                    }
+
                     byte[] image = view[imageColumn] as byte[];
                     if (image != null)
                     {

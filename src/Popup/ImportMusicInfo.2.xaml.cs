@@ -251,7 +251,8 @@ namespace Kies.Plugin.Popup
 
         private void _amgHelper_RequestArtworkImageCompleted(AMGRequestParam amgRequestParam, byte[] albumArt)
         {
-            if (albumArt == null)
+            // In auto mode a missing image still lets the file update without its cover.
+            if (albumArt == null && !IsAutoUpdate)
             {
                 return;
             }
@@ -266,8 +267,9 @@ namespace Kies.Plugin.Popup
                     trackAlbumInfo.AlbumArt = albumArt;
                     // In auto mode the artwork is the last step for a file that has an image URI.
                     // Update is called here rather than from the album-tracks handler, so the
-                    // cover is in place before the row is written.
-                    if (IsAutoUpdate)
+                    // cover is in place before the row is written. A reply for a file the worker
+                    // has already left is not applied.
+                    if (IsAutoUpdate && _currentMusicFile.SelectedTrack == trackAlbumInfo)
                     {
                         if (_isCancel) return;
                         Update(_currentMusicFile);
@@ -278,11 +280,16 @@ namespace Kies.Plugin.Popup
 
         private void _amgHelper_RequestTrackInfoCompleted(AMGRequestParam amgRequestParam, IAMGTrackInfo track)
         {
-            // A failed lookup only stops the spinner. In auto mode the worker keeps waiting until
-            // its timeout.
+            // A failed lookup stops the spinner. In auto mode the file counts as ignored and the
+            // worker moves on.
             if (track == null)
             {
                 ShowProgress = false;
+                if (IsAutoUpdate && amgRequestParam.TargetItem == _currentMusicFile)
+                {
+                    _ignoreCount++;
+                    _updateResetEvent.Set();
+                }
                 return;
             }
 
@@ -302,6 +309,11 @@ namespace Kies.Plugin.Popup
             if (albumTracksList == null)
             {
                 ShowProgress = false;
+                if (IsAutoUpdate && amgRequestParam.TargetItem == _currentMusicFile)
+                {
+                    _ignoreCount++;
+                    _updateResetEvent.Set();
+                }
                 return;
             }
             MusicFile musicFile = (MusicFile)amgRequestParam.TargetItem;
@@ -354,6 +366,11 @@ namespace Kies.Plugin.Popup
                             // full timeout.
                             Update(musicFile);
                         }
+                    }
+                    else if (musicFile == _currentMusicFile)
+                    {
+                        _ignoreCount++;
+                        _updateResetEvent.Set();
                     }
                 }
                 ShowProgress = false;
@@ -612,9 +629,8 @@ namespace Kies.Plugin.Popup
                 }
                 _currentMusicIndex++;
                 MusicFile musicFile = new MusicFile(drv);
-                // The artwork callback reads this field instead of its own request parameter. It
-                // relies on the wait below, which keeps one file in flight at a time. After a
-                // timeout, a late reply can be applied to whichever file is current by then.
+                // The callbacks compare their reply with this field, so a reply that comes after
+                // the wait below timed out is not applied to a later file.
                 _currentMusicFile = musicFile;
                 _taskProvider.Title = String.Format(Res.MSG_ProcessUpdateMusicInf, musicFile.FileName, _currentMusicIndex, _totalMusicCount);
                 // Integer percentage of files started so far. For example, file 3 of 8 gives 300 /
@@ -624,10 +640,8 @@ namespace Kies.Plugin.Popup
                 string albumID = drv["AlbumID"].ToString();
                 string performerID = drv["PerformerID"].ToString();
                 _amgHelper.RequestTrackInfoAsync(new AMGRequestParam(musicFile, trackID, albumID, null, musicFile.FilePath));
-                // Waits up to 30 seconds per file for Update to signal the event. If the lookup
-                // chain ends early (no track info, no album tracks, empty list) nothing calls Set,
-                // so that file costs the full 30 seconds and is not counted as success, failure or
-                // ignored.
+                // Waits up to 30 seconds per file for Update, or for a lookup that found nothing,
+                // to signal the event.
                 _updateResetEvent.WaitOne(30000);
             }
             _taskProvider.Complete();
@@ -685,7 +699,8 @@ namespace Kies.Plugin.Popup
                         success = UpdateDB(musicFile);
                         // Caches the raw track and album data under their ids. This happens even
                         // when UpdateDB returned false.
-                        MusicDB.AddRichInfoXMLInfo(musicFile.SelectedTrack.TrackID, AMGWrapHelper.ConvertTrackInfoToXml(musicFile.SelectedTrack.AlbumTracksInfo.Tracks[0].Track));
+                        if (musicFile.SelectedTrack.AlbumTracksInfo.Tracks.Count > 0)
+                            MusicDB.AddRichInfoXMLInfo(musicFile.SelectedTrack.TrackID, AMGWrapHelper.ConvertTrackInfoToXml(musicFile.SelectedTrack.AlbumTracksInfo.Tracks[0].Track));
                         MusicDB.AddRichInfoXMLInfo(musicFile.SelectedTrack.AlbumID, AMGWrapHelper.ConvertAlbumInfoToXml(musicFile.SelectedTrack.AlbumTracksInfo.Album, true, false));
 
                         if (success) 
