@@ -403,12 +403,12 @@ namespace Kies.Plugin.MusicManager
         }
 
         /// <summary>
-        /// Keeps the subscribers in _richInfoAreaWidth.
+        /// Keeps the subscribers in _richInfoAreaWidthChanged.
         /// </summary>
         public event RichInfoAreaWidth RichInfoAreaWidthChanged
         {
-            add { _richInfoAreaWidth += value; }
-            remove { _richInfoAreaWidth -= value; }
+            add { _richInfoAreaWidthChanged += value; }
+            remove { _richInfoAreaWidthChanged -= value; }
         }
 
         #region ~PreViewShortKeyCommand

@@ -473,13 +473,13 @@ namespace Kies.Plugin.MusicManager
                     {
                         // In group thumbnails a blank or whitespace-only name is rejected, and the
                         // old text is put back.
-                        if (e.NewValue != null && e.NewValue != null)
+                        if (e.NewValue != null)
                         {
                             string tempStr = e.NewValue;
                             tempStr = tempStr.Trim();
                             if (tempStr.Length <= 0)
                             {
-                                if (e.OldValue != null && e.OldValue != null)
+                                if (e.OldValue != null)
                                 {
                                     editableTextBlockSender.Text = e.OldValue;
                                 }
@@ -495,10 +495,10 @@ namespace Kies.Plugin.MusicManager
                                 // column is named after the current MusicGroupType, e.g. Album or
                                 // Artist.
                                 string groupName = dr.Row.Field<string>("GroupName");
-                                DataRow[] eds = GetMusicGroupItems(groupName);
-                                foreach (DataRow ed in eds)
+                                DataRow[] groupRows = GetMusicGroupItems(groupName);
+                                foreach (DataRow groupRow in groupRows)
                                 {
-                                    base.SetDataRowValue(ed, Enum.GetName(typeof(MusicGroupType), MusicGroupType), e.NewValue);
+                                    base.SetDataRowValue(groupRow, Enum.GetName(typeof(MusicGroupType), MusicGroupType), e.NewValue);
                                 }
 
                                 // The group table is rebuilt after renaming, because the renamed
@@ -869,7 +869,7 @@ namespace Kies.Plugin.MusicManager
 
             // Only Album, Artist and Genre map to a song column of the same name. The group row is
             // found by matching that column's value to GroupName.
-            string musicGroupType = Enum.GetName(typeof(MusicGroupType), MusicGroupType).ToString();
+            string musicGroupType = Enum.GetName(typeof(MusicGroupType), MusicGroupType);
             if (System.String.IsNullOrEmpty(musicGroupType))
             {
                 return -1;

@@ -55,17 +55,17 @@ namespace Kies.Plugin.MusicManager
                 {
                     return;
                 }
-                GetSimilarSongConditionDlg GetSimilarSongConditionDlg1 = new GetSimilarSongConditionDlg();
-                GetSimilarSongConditionDlgVM GetSimilarSongConditionDlgVM1 = new GetSimilarSongConditionDlgVM(this);
-                GetSimilarSongConditionDlg1.DataContext = GetSimilarSongConditionDlgVM1;
-                if (!KiesPopupFrame.Show(Application.Current.MainWindow, GetSimilarSongConditionDlg1, Res.MNU_NewMoodPlaylist))
+                GetSimilarSongConditionDlg conditionDlg = new GetSimilarSongConditionDlg();
+                GetSimilarSongConditionDlgVM conditionVM = new GetSimilarSongConditionDlgVM(this);
+                conditionDlg.DataContext = conditionVM;
+                if (!KiesPopupFrame.Show(Application.Current.MainWindow, conditionDlg, Res.MNU_NewMoodPlaylist))
                 {
                     return;
                 }
-                MakeSimilarSongDlg MakeSimilarSongDlg1 = new MakeSimilarSongDlg();
-                MakeSimilarSongDlgVM MakeSimilarSongDlgVM1 = new MakeSimilarSongDlgVM(this, GetSimilarSongConditionDlgVM1.limitCheked ? GetSimilarSongConditionDlgVM1.LimitDetailText : int.MaxValue, GetSimilarSongConditionDlgVM1.LimitPropertySelectedIndex);
-                MakeSimilarSongDlg1.DataContext = MakeSimilarSongDlgVM1;
-                KiesPopupFrame.Show(Application.Current.MainWindow, MakeSimilarSongDlg1, Res.MNU_NewMoodPlaylist);
+                MakeSimilarSongDlg similarSongDlg = new MakeSimilarSongDlg();
+                MakeSimilarSongDlgVM similarSongVM = new MakeSimilarSongDlgVM(this, conditionVM.limitCheked ? conditionVM.LimitDetailText : int.MaxValue, conditionVM.LimitPropertySelectedIndex);
+                similarSongDlg.DataContext = similarSongVM;
+                KiesPopupFrame.Show(Application.Current.MainWindow, similarSongDlg, Res.MNU_NewMoodPlaylist);
             }
         }
         #endregion
@@ -77,7 +77,7 @@ namespace Kies.Plugin.MusicManager
             {
                 if (_PreviewKeyDownCommand == null)
                 {
-                    _PreviewKeyDownCommand = new RelayCommand(new Action<object>(PreviewKeyDownCommand_Execute), x => true);
+                    _PreviewKeyDownCommand = new RelayCommand(PreviewKeyDownCommand_Execute, x => true);
                 }
                 return _PreviewKeyDownCommand;
             }
@@ -95,7 +95,7 @@ namespace Kies.Plugin.MusicManager
             {
                 if (_PreviewMouseDownCommand == null)
                 {
-                    _PreviewMouseDownCommand = new RelayCommand(new Action<object>(PreviewMouseDownCommand_Execute), x => true);
+                    _PreviewMouseDownCommand = new RelayCommand(PreviewMouseDownCommand_Execute, x => true);
                 }
                 return _PreviewMouseDownCommand;
             }
@@ -591,14 +591,14 @@ namespace Kies.Plugin.MusicManager
             }
         }
 
-        private void PlayList_PrevItemPlayed(IPlayListControl arg1, string arg2)
+        private void PlayList_PrevItemPlayed(IPlayListControl arg1, string source)
         {
 
             if (Player.PlayListProvider == PlayListProvider)
             {
                 if (PlayListProvider != null)
                 {
-                    DataRowView dataView = PlayListProvider.GetDataView(arg2);
+                    DataRowView dataView = PlayListProvider.GetDataView(source);
 
                     if (!CheckDRMLicenseExpired(dataView))
                     {
@@ -619,7 +619,7 @@ namespace Kies.Plugin.MusicManager
                 
             else if (Player.PlayListProvider != null && Player.PlayListProvider is MusicPlaylistProvider)
             {
-                DataRowView dataView = (Player.PlayListProvider as MusicPlaylistProvider).GetDataView(arg2);
+                DataRowView dataView = (Player.PlayListProvider as MusicPlaylistProvider).GetDataView(source);
 
                 if (!CheckDRMLicenseExpired(dataView))
                 {
@@ -630,13 +630,13 @@ namespace Kies.Plugin.MusicManager
             }
         }
 
-        private void PlayList_NextItemPlayed(IPlayListControl arg1, string arg2)
+        private void PlayList_NextItemPlayed(IPlayListControl arg1, string source)
         {
             if(Player.PlayListProvider==PlayListProvider)
             { 
             if (PlayListProvider != null)
             {
-                DataRowView dataView = PlayListProvider.GetDataView(arg2);
+                DataRowView dataView = PlayListProvider.GetDataView(source);
 
                 if (!CheckDRMLicenseExpired(dataView))
                 {
@@ -654,7 +654,7 @@ namespace Kies.Plugin.MusicManager
             }
             else if (Player.PlayListProvider != null && Player.PlayListProvider is MusicPlaylistProvider)
             {
-                DataRowView dataView = (Player.PlayListProvider as MusicPlaylistProvider).GetDataView(arg2);
+                DataRowView dataView = (Player.PlayListProvider as MusicPlaylistProvider).GetDataView(source);
 
                 if (!CheckDRMLicenseExpired(dataView))
                 {
@@ -685,18 +685,18 @@ namespace Kies.Plugin.MusicManager
             }
             return bRet;
         }
-        private void Player_SpecificItemPlayed(IPlayListControl arg1, int arg2, string arg3)
+        private void Player_SpecificItemPlayed(IPlayListControl arg1, int index, string source)
         {
             // In album view the list index is not a row of the shown list, so the selection is
             // left alone.
             if (!IsThumbnailViewSelected)
             {
-                SelectedIndex = arg2;
+                SelectedIndex = index;
             }
 
             if (PlayListProvider != null)
             {
-                DataRowView dataView = PlayListProvider.GetDataView(arg3);
+                DataRowView dataView = PlayListProvider.GetDataView(source);
 
                 if (!CheckDRMLicenseExpired(dataView))
                 {
@@ -753,7 +753,7 @@ namespace Kies.Plugin.MusicManager
                     {
                         // The message box is shown through the dispatcher because this can be
                         // called from a worker thread.
-                        base.Plugin.Dispatcher.Invoke(new Action(() =>    // start
+                        base.Plugin.Dispatcher.Invoke(new Action(() =>
                         {
                             Kies.UI.Dialogs.KiesMessageBox.Show(Kies.Locale.Resources.Res.MSG_InvalidDRMFilePlay, Kies.Locale.Resources.Res.MNU_Notice);
                         }));
@@ -870,12 +870,12 @@ namespace Kies.Plugin.MusicManager
                     var playResults = ItemsTable.Select("PlayState<>" + ((int)PlayStates.Stop));
                     if ((playResults != null) && (playResults.Length > 0))
                     {
-                        string temp = playResults[0].Field<string>(MusicGroupType.ToString());
+                        string groupName = playResults[0].Field<string>(MusicGroupType.ToString());
                         
                         // The group name is passed through MakeArgumentForEqualStatement before it
                         // goes into the Select filter, so a name holding a quote does not end the
                         // string literal early.
-                        var groupResults = MusicGroupTable.Select("GroupName='" + base.Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(temp) + "'");
+                        var groupResults = MusicGroupTable.Select("GroupName='" + base.Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(groupName) + "'");
                         if ((groupResults != null) && (groupResults.Length > 0))
                         {
                             groupResults[0]["PlayState"] = playResults[0]["PlayState"];

@@ -544,7 +544,7 @@ namespace Kies.Plugin.MusicManager
 
                     // The host's width callback, if one is set, receives the new panel width before
                     // the info is requested.
-                    if (_richInfoAreaWidth != null) _richInfoAreaWidth(RichInfoViewWidth);
+                    if (_richInfoAreaWidthChanged != null) _richInfoAreaWidthChanged(RichInfoViewWidth);
                     RequestRichInfo();
                 }
                 else

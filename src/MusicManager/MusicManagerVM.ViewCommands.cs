@@ -168,12 +168,11 @@ namespace Kies.Plugin.MusicManager
 
             if (String.IsNullOrEmpty(e.NewValue) || String.IsNullOrEmpty(e.NewValue.Trim()))
             {
-                EditableTextBlock etb = (EditableTextBlock)e.OriginalSource;
-                etb.Text = e.OldValue;
+                ctb.Text = e.OldValue;
                 return;
             }
 
-            SetDataRowValue(drv, "Genre", e.NewValue.ToString());
+            SetDataRowValue(drv, "Genre", e.NewValue);
         }
 
         public ICommand EqualizerSelectionCheangedCommand
@@ -269,8 +268,8 @@ namespace Kies.Plugin.MusicManager
                             if (musicGroupDrv.Row.RowState == DataRowState.Modified)
                                 musicGroupDrv.Row.AcceptChanges();
 
-                            String enumValue = Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(musicGroupDrv.Row.Field<String>("GroupName"));
-                            String groupFilter = groupType + "='" + enumValue + "'";
+                            String groupName = Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(musicGroupDrv.Row.Field<String>("GroupName"));
+                            String groupFilter = groupType + "='" + groupName + "'";
                             if (!String.IsNullOrEmpty(filter))
                             {
                                 groupFilter = filter + " AND " + groupFilter;
@@ -328,8 +327,8 @@ namespace Kies.Plugin.MusicManager
                             if (drv.Row.RowState != DataRowState.Deleted
                                 && drv.Row.RowState != DataRowState.Detached)
                             {
-                                String enumValue = Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(drv.Row.Field<String>("GroupName"));
-                                String groupFilter = groupType + "='" + enumValue + "'";
+                                String groupName = Plugin.PluginHost.CoreDBManager.MakeArgumentForEqualStatement(drv.Row.Field<String>("GroupName"));
+                                String groupFilter = groupType + "='" + groupName + "'";
                                 ItemsTable.DefaultView.RowFilter = groupFilter;
                                 if (!String.IsNullOrEmpty(SearchText))
                                 {
@@ -527,7 +526,7 @@ namespace Kies.Plugin.MusicManager
                 if (dv.Count > 0)
                 {
                     // 첫 음악부터 재생한다.
-                    playItem = dv[0] as DataRowView;
+                    playItem = dv[0];
                 }
 
                 // 파일존재여부 체크딜레이
@@ -664,7 +663,7 @@ namespace Kies.Plugin.MusicManager
                                 cd.MinWidth = _richInfoMinWidth;
                                 RichInfoViewWidth = Math.Abs(args.HorizontalChange);
                             }
-                            else if (args.HorizontalChange < 0 && _startWidthRichInfo < 160)
+                            else if (args.HorizontalChange < 0 && _startWidthRichInfo < _richInfoMinWidth)
                             {
                                 cd.MinWidth = 0;
                                 RichInfoViewWidth = 0;
@@ -675,8 +674,8 @@ namespace Kies.Plugin.MusicManager
                                 cd.MinWidth = 0;
                                 RichInfoViewWidth = 0;
                             }
-                            if (_richInfoAreaWidth != null)
-                                _richInfoAreaWidth(RichInfoViewWidth);
+                            if (_richInfoAreaWidthChanged != null)
+                                _richInfoAreaWidthChanged(RichInfoViewWidth);
 
                             _RichInfoViewWidthDefaultValue = RichInfoViewWidth;
 
@@ -720,7 +719,7 @@ namespace Kies.Plugin.MusicManager
         }
         public void RichInfoAnimationCompletedCommand_Execute(object sender)
         {
-            // sender は GridLength
+            // sender is a GridLength
             if (sender is GridLength)
             {
                 GridLength gl = (GridLength)sender;

@@ -135,7 +135,7 @@ namespace Kies.Plugin.MusicManager
         private Thread _musicRegistrationInfoUpdateThread;
         private ITaskProvider _taskProvider;
         private bool _isMusicInfoUpdateCancel;
-        private RichInfoAreaWidth _richInfoAreaWidth;
+        private RichInfoAreaWidth _richInfoAreaWidthChanged;
         private RelayCommand _PreViewShortKeyCommand;
         private RelayCommand _EditRegistrationInfoCommand;
         #endregion
@@ -284,21 +284,20 @@ namespace Kies.Plugin.MusicManager
             }
             
            
-            int i1 = 0;
+            int index = 0;
             // Finds the position of the playing file in the sorted, filtered view. If nothing
-            // matches, i1 ends up equal to Count.
+            // matches, index ends up equal to Count.
             foreach (DataRowView data in this.ItemsTable.DefaultView)
             {
-                string tmpStr = data.ToString();
                 if (data.Row["FilePath"].ToString() == Player.Source)
                     break;
-                i1++;
+                index++;
             }
             // The bound check leaves SelectedIndex untouched when the track was not found, for
             // example when the playing file is outside the current group or filter.
-            if (ItemsTable.DefaultView.Count > i1)
+            if (ItemsTable.DefaultView.Count > index)
             {
-                this.SelectedIndex = i1;
+                this.SelectedIndex = index;
                 ScrollIntoView();
             }
         }
@@ -391,21 +390,21 @@ namespace Kies.Plugin.MusicManager
                 KiesPopupFrame.Show(Application.Current.MainWindow, view, Kies.Locale.Resources.Res.MNU_GetMusicInfo);
                 if (view.DialogResult)
                 {
-                    ImportMusicInfoVM vm1 = new ImportMusicInfoVM(this.SelectedItems, this.Plugin, this.MyContentsDB);
-                    vm1.IsAutoUpdate = vm.IsAutoChecked;
-                    vm1.IsUpdateFile = true;
-                    vm1.MusicInfoUpdateCompleted += new Action<int, int, int, int>(vm_MusicInfoUpdateCompleted);
-                    vm1.MusicInfoUpdateAborted += new Action<int, int, int, int>(vm_MusicInfoUpdateAborted);
+                    ImportMusicInfoVM importVM = new ImportMusicInfoVM(this.SelectedItems, this.Plugin, this.MyContentsDB);
+                    importVM.IsAutoUpdate = vm.IsAutoChecked;
+                    importVM.IsUpdateFile = true;
+                    importVM.MusicInfoUpdateCompleted += new Action<int, int, int, int>(vm_MusicInfoUpdateCompleted);
+                    importVM.MusicInfoUpdateAborted += new Action<int, int, int, int>(vm_MusicInfoUpdateAborted);
 
                     // In manual mode the import list is shown in a modal popup, and the rich info
                     // pane is refreshed only if that popup reports success. In auto mode the
                     // update runs without that popup and only the loading animation is shown.
                     if (!vm.IsAutoChecked)
                     {
-                        ImportMusicInfo iview = new ImportMusicInfo();
-                        iview.DataContext = vm1;
-                        vm1.InitMusicList();
-                        bool isSuccess = KiesPopupFrame.Show(Application.Current.MainWindow, iview, Kies.Locale.Resources.Res.MNU_GetMusicInfo);
+                        ImportMusicInfo importView = new ImportMusicInfo();
+                        importView.DataContext = importVM;
+                        importVM.InitMusicList();
+                        bool isSuccess = KiesPopupFrame.Show(Application.Current.MainWindow, importView, Kies.Locale.Resources.Res.MNU_GetMusicInfo);
                         if (isSuccess)
                         {
                             // The second argument is true only in the artist thumbnail view, where
@@ -420,7 +419,7 @@ namespace Kies.Plugin.MusicManager
                         // The loading animation is switched off again only by the Completed or
                         // Aborted handlers subscribed above. Both are hooked before Start so
                         // neither event is missed.
-                        vm1.Start();
+                        importVM.Start();
                         this.ShowLoadingAnimation = true;
                     }
                 }
@@ -486,8 +485,7 @@ namespace Kies.Plugin.MusicManager
         /// </summary>
         private void SetRating(DataRowView selectedItem, int rate)//save
         {
-            DataRowView drv = selectedItem;
-            drv.Row["Rating"] = rate;
+            selectedItem.Row["Rating"] = rate;
             this.MyContentsDB.UpdateTable();
         }
 
@@ -513,14 +511,14 @@ namespace Kies.Plugin.MusicManager
             {
                 if (_RateStarCommand == null)
                 {
-                    _RateStarCommand = new RelayCommand(RateStarCommand_Execute, RateStarCommand_Execute_CanExecute);
+                    _RateStarCommand = new RelayCommand(RateStarCommand_Execute, RateStarCommand_CanExecute);
                 }
 
                 return _RateStarCommand;
             }
         }
 
-        public bool RateStarCommand_Execute_CanExecute(object sender)
+        public bool RateStarCommand_CanExecute(object sender)
         {
             if (SelectedItem == null)
             {
