@@ -71,12 +71,12 @@ namespace Kies.Plugin.MusicManager
             if (lyricsParameter != null)
             {
                 // Marking reports success as an error code, where only zero counts as success.
-                int error0 = LyricsHelper.LyricsSearch.Marking(lyricsParameter.Artist, lyricsParameter.Title,
+                int errorCode = LyricsHelper.LyricsSearch.Marking(lyricsParameter.Artist, lyricsParameter.Title,
                     lyricsParameter.LyricsInfo.MUID, lyricsParameter.FilePath, lyricsParameter.PlayLength, lyricsParameter.Bitrate);
 
                 // The event is invoked without a null check, so a subscriber must be attached
                 // before any marking request starts.
-                RequestMarkingLyricsCompleted(lyricsParameter, (error0 == 0) ? true : false);
+                RequestMarkingLyricsCompleted(lyricsParameter, errorCode == 0);
             }
         }
 

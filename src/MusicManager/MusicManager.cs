@@ -166,7 +166,7 @@ namespace Kies.Plugin.MusicManager
             DropInfo drop = dropInfo as DropInfo;
             if (drop != null && MusicManagerVM != null)
             {
-                MusicManagerVM.Drop(dropInfo as DropInfo, playlist);
+                MusicManagerVM.Drop(drop, playlist);
             }
         }
 
@@ -212,10 +212,8 @@ namespace Kies.Plugin.MusicManager
 
                 // The columns come from a static view on MusicManagerView, not from the MainView
                 // instance.
-                foreach (var col in MusicManagerView.view.Columns)
+                foreach (var column in MusicManagerView.view.Columns)
                 {
-                    var column = col as System.Windows.Controls.GridViewColumn;
-                    
                     if (column != null && column.Header != null)
                     {
                         MusicManagerView musicManagerView = MainView as MusicManagerView;

@@ -532,11 +532,11 @@ namespace Kies.Plugin.MusicManager
             VM.MusicManagerViewLoadedCommand.Execute(null);
 
             //initialize MusicListView
-            MusicListView lv = (MusicListView)Properties.Settings.Default.MusicListViewType;
-            MusicGroupType lvth = (MusicGroupType)Properties.Settings.Default.MusicThumbnailType;
+            MusicListView savedListView = (MusicListView)Properties.Settings.Default.MusicListViewType;
+            MusicGroupType savedGroupType = (MusicGroupType)Properties.Settings.Default.MusicThumbnailType;
             // Only the radio buttons follow the saved group type here; the property itself comes
             // from the binding below.
-            MusicGroupTypeChanged(lvth);
+            MusicGroupTypeChanged(savedGroupType);
 
 
             InitMusicListView();
@@ -576,9 +576,9 @@ namespace Kies.Plugin.MusicManager
 
             // Bindings are set after the sort members above are filled in, because their change
             // callbacks sort with those members.
-            var SortupdateBinding = new Binding("SortType");
-            SortupdateBinding.Mode = BindingMode.TwoWay;
-            SetBinding(SortTypeProperty, SortupdateBinding);
+            var SortTypeBinding = new Binding("SortType");
+            SortTypeBinding.Mode = BindingMode.TwoWay;
+            SetBinding(SortTypeProperty, SortTypeBinding);
 
             var MusicListViewBinding = new Binding("MusicListView");
             MusicListViewBinding.Mode = BindingMode.TwoWay;
@@ -596,13 +596,13 @@ namespace Kies.Plugin.MusicManager
             IsNeedListViewRefreshBinding.Mode = BindingMode.TwoWay;
             SetBinding(IsNeedListViewRefreshProperty, IsNeedListViewRefreshBinding);
 
-            var SortupdateBinding1 = new Binding("Sortupdate");
-            SortupdateBinding1.Mode = BindingMode.TwoWay;
-            SetBinding(SortupdateProperty, SortupdateBinding1);
+            var SortupdateBinding = new Binding("Sortupdate");
+            SortupdateBinding.Mode = BindingMode.TwoWay;
+            SetBinding(SortupdateProperty, SortupdateBinding);
 
             // Applies the saved view type after bindings; ChangeListType returns early while the
             // default view is shown.
-            ChangeListType(lv);
+            ChangeListType(savedListView);
 
 
             // Sets the slider's first visibility from the spare tab-bar width, the same rule as
@@ -918,8 +918,8 @@ namespace Kies.Plugin.MusicManager
                             // shifted by the header-less columns that come first, so the rebuilt
                             // grid follows the saved order. A header listed twice in the settings
                             // would throw here on a duplicate key.
-                            int ns = headerList.IndexOf(headerInfo);
-                            columnDictionary.Add(ns + emptyHeaderCount, gvc);
+                            int headerIndex = headerList.IndexOf(headerInfo);
+                            columnDictionary.Add(headerIndex + emptyHeaderCount, gvc);
                             isAdd = true;
                             break;
                         }
@@ -951,39 +951,39 @@ namespace Kies.Plugin.MusicManager
             {
                 foreach (var obj in view.Columns)
                 {
-                    if ((obj as GridViewColumn).Header != null)
+                    if (obj.Header != null)
                     {
-                        Properties.Settings.Default.MusicColumnHeaderSize.Add((obj as GridViewColumn).Width);
+                        Properties.Settings.Default.MusicColumnHeaderSize.Add(obj.Width);
                     }
                 }
             }
             else
             {
-                int ns = 0;
+                int skippedCount = 0;
                 foreach (SortableGridViewColumn gvc in view.Columns)
                 {
                     if (gvc.Header == null)
                     {
-                        ns++;
+                        skippedCount++;
                     }
                     else
                     {
                         int nCurrendIndex = view.Columns.IndexOf(gvc);
 
                         // Saved widths are indexed without the header-less columns, so position
-                        // minus ns maps a grid column to its width slot. A width list shorter than
+                        // minus skippedCount maps a grid column to its width slot. A width list shorter than
                         // the column list leaves the remaining columns at their XAML width.
-                        if (Properties.Settings.Default.MusicColumnHeaderSize.Count <= (nCurrendIndex - ns))
+                        if (Properties.Settings.Default.MusicColumnHeaderSize.Count <= (nCurrendIndex - skippedCount))
                         {
-                            ns++;
+                            skippedCount++;
                         }
-                        else if ((nCurrendIndex - ns) < 0)
+                        else if ((nCurrendIndex - skippedCount) < 0)
                         {
-                            ns++;
+                            skippedCount++;
                         }
                         else
                         {
-                            gvc.Width = (double)Properties.Settings.Default.MusicColumnHeaderSize[nCurrendIndex - ns];
+                            gvc.Width = (double)Properties.Settings.Default.MusicColumnHeaderSize[nCurrendIndex - skippedCount];
                         }
                     }
                 }
@@ -1029,7 +1029,7 @@ namespace Kies.Plugin.MusicManager
                 // 100.
                 if (!double.IsNaN(column.ActualWidth) && column.ActualWidth > 0)
                 {
-                    column.Width = (double)column.ActualWidth;
+                    column.Width = column.ActualWidth;
                 }
                 else
                 {
@@ -1448,8 +1448,8 @@ namespace Kies.Plugin.MusicManager
                     // Assumes HeaderInfo equals the localized header text; a column whose
                     // HeaderInfo is not in headerList gets index -1, so its key becomes
                     // emptyHeaderCount - 1 and may collide with another column.
-                    int ns = headerList.IndexOf(gvc.HeaderInfo);
-                    columnDictionary.Add(ns + emptyHeaderCount, gvc);
+                    int headerIndex = headerList.IndexOf(gvc.HeaderInfo);
+                    columnDictionary.Add(headerIndex + emptyHeaderCount, gvc);
                 }
             }
 
@@ -1464,9 +1464,9 @@ namespace Kies.Plugin.MusicManager
             {
                 foreach (var obj in view.Columns)
                 {
-                    if ((obj as GridViewColumn).Header != null)
+                    if (obj.Header != null)
                     {
-                        Properties.Settings.Default.MusicColumnHeaderSize.Add((obj as GridViewColumn).Width);
+                        Properties.Settings.Default.MusicColumnHeaderSize.Add(obj.Width);
                     }
                 }
             }
@@ -1643,19 +1643,19 @@ namespace Kies.Plugin.MusicManager
                 PlayButtonImageVisibility = Visibility.Collapsed;
             }
 
-            double old = 0, oldSen = 0;
+            double middle = 0, snapRange = 0;
             Slider slider = e.Source as Slider;
             if (slider != null)
             {
                 // Snaps to the midpoint when within 8% of it. Example: range 0..200 gives midpoint
                 // 100 and a snap band of 92..108.
-                old = (slider.Minimum + slider.Maximum) / 2;
+                middle = (slider.Minimum + slider.Maximum) / 2;
 
-                oldSen = old * 0.08;
+                snapRange = middle * 0.08;
 
-                if (e.NewValue < (old + oldSen) && e.NewValue > (old - oldSen))
+                if (e.NewValue < (middle + snapRange) && e.NewValue > (middle - snapRange))
                 {
-                    slider.Value = old;
+                    slider.Value = middle;
                 }
             }
         }

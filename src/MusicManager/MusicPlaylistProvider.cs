@@ -89,7 +89,7 @@ namespace Kies.Plugin.MusicManager
             int i = 0;
             foreach (DataRowView p in this.Source.Cast<DataRowView>())
             {
-                if (p["FilePath"].ToString() == item["FilePath"].ToString())
+                if (p[FilePathColumn].ToString() == item[FilePathColumn].ToString())
                 {
                     return i;
                 }

@@ -9,7 +9,7 @@ using Xunit;
 namespace Kies.Plugin.MusicManager.Tests
 {
     /// <summary>
-    /// Job 12 (music info), as far as it loads without WPF: the lookup chain ImportMusicInfoVM drives through
+    /// Music info, as far as it loads without WPF: the lookup chain ImportMusicInfoVM drives through
     /// AMGCommunicator for a MusicFile of the library. Its candidates (TrackAlbumInfo) and confirm need WPF.
     /// </summary>
     public class AMGCommunicatorTests : IClassFixture<HostFixture>

@@ -8,7 +8,7 @@ using Xunit;
 namespace Kies.Plugin.MusicManager.Tests
 {
     /// <summary>
-    /// Job 11 (lyrics: register, search, delete) through the plug-in's LyricsCommunicator on the host's lyrics service.
+    /// Lyrics (register, search, delete) through the plug-in's LyricsCommunicator on the host's lyrics service.
     /// </summary>
     public class LyricsCommunicatorTests : IClassFixture<HostFixture>
     {

@@ -2,10 +2,9 @@ using System.IO;
 using System.Windows.Input;
 using Kies.Locale.Resources;
 using Kies.MVVM;
-using Kies.Plugin.MusicManager.Popup;
 using Microsoft.Win32;
 
-namespace Kies.Plugin.ContentsManagerLib
+namespace Kies.Plugin.MusicManager.Popup
 {
     /// <summary>
     /// Tag values for several songs at once. The caller prefills the values the songs share; each
