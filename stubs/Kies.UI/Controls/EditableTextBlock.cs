@@ -52,8 +52,8 @@ namespace Kies.UI.Controls
         {
             _editTimer.Tick += (s, e) => BeginEdit();
             _textBlock.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
-            _textBox.KeyDown += new KeyEventHandler(TextBox_KeyDown);
-            _textBox.LostKeyboardFocus += new KeyboardFocusChangedEventHandler((s, e) => EndEdit(true));
+            _textBox.KeyDown += TextBox_KeyDown;
+            _textBox.LostKeyboardFocus += (s, e) => EndEdit(true);
             Content = _textBlock;
         }
 

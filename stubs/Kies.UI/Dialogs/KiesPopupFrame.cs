@@ -69,7 +69,7 @@ namespace Kies.UI.Dialogs
             }
             window.Content = content;
 
-            Close onClosed = new Close(window.Close);
+            Close onClosed = window.Close;
             SetTitle onTitleChange = t => window.Title = t;
             content.Closed += onClosed;
             content.TitleChange += onTitleChange;
